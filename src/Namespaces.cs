@@ -1,0 +1,10 @@
+/*
+ * Namespaces the scripts import that hold no type they use.
+ */
+namespace globalData
+{
+}
+
+namespace StrawberryShortcake.Gemstones
+{
+}

@@ -1,0 +1,38 @@
+/*
+ * A UI button. Press() and Release() (called by the input host) fire onPressedEvent and
+ * onReleaseEvent with the button as argument, unless UIManager.disableInputs is set.
+ * inputLayer orders overlapping buttons: the higher layer gets the input.
+ */
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+    public Signal onPressedEvent = new Signal();
+    public Signal onReleaseEvent = new Signal();
+    public int inputLayer;
+
+    private bool InputsDisabled
+    {
+        get
+        {
+            UIManager manager = UIManager.Instance;
+            return null != manager && manager.disableInputs;
+        }
+    }
+
+    public void Press()
+    {
+        if (!InputsDisabled)
+        {
+            onPressedEvent.Send(this);
+        }
+    }
+
+    public void Release()
+    {
+        if (!InputsDisabled)
+        {
+            onReleaseEvent.Send(this);
+        }
+    }
+}

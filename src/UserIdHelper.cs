@@ -1,0 +1,36 @@
+/*
+ * The user id sent with analytics: generated once per install and kept in PlayerPrefs.
+ */
+using System;
+using UnityEngine;
+
+public class UserIdHelper
+{
+    const string kUserIdKey = "user_id";
+
+    static UserIdHelper instance;
+
+    public static UserIdHelper Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new UserIdHelper();
+            }
+            return instance;
+        }
+    }
+
+    public string GetUserId()
+    {
+        string id = PlayerPrefs.GetString(kUserIdKey, string.Empty);
+        if (id.Length == 0)
+        {
+            id = Guid.NewGuid().ToString("N");
+            PlayerPrefs.SetString(kUserIdKey, id);
+            PlayerPrefs.Save();
+        }
+        return id;
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Google Play games services: the player signs in on this machine and saved games are files under Application.persistentDataPath.
+using System;
+using System.IO;
+using UnityEngine;
+
+public class GooglePlayServicesManager : Manager<GooglePlayServicesManager>
+{
+    public bool IsLoggedIn { get; private set; }
+
+    public static GooglePlayServicesManager Instance
+    {
+        get { return Get(); }
+    }
+
+    public void SignIn()
+    {
+        IsLoggedIn = true;
+        Debug.Log("Play services: signed in as the local player");
+    }
+
+    public static string SavedGamePath(string snapshotName)
+    {
+        return Path.Combine(Application.persistentDataPath, "savedgame_" + snapshotName);
+    }
+
+    /// <summary>
+    /// Writes the snapshot over the earlier one and reports success once.
+    /// </summary>
+    public void SaveOnSavedGames_UseUnmerged(string snapshotName, byte[] data, Action<bool> onDone)
+    {
+        File.WriteAllBytes(SavedGamePath(snapshotName), data);
+        onDone(true);
+    }
+
+    /// <summary>
+    /// The snapshot's bytes, or null when none was saved.
+    /// </summary>
+    public byte[] LoadSavedGame(string snapshotName)
+    {
+        string path = SavedGamePath(snapshotName);
+        return File.Exists(path) ? File.ReadAllBytes(path) : null;
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the push notifications service: Init registers the device, which is only logged.
+using UnityEngine;
+
+public class PushNotificationsManager : Manager<PushNotificationsManager>
+{
+    public bool registered;
+
+    public static PushNotificationsManager Instance
+    {
+        get { return Get(); }
+    }
+
+    public void Init()
+    {
+        registered = true;
+        Debug.Log("Push notifications: registered; none arrive on this machine");
+    }
+}

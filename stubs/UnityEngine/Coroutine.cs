@@ -1,0 +1,53 @@
+// Stand-in for the engine's Coroutine: a running routine of a MonoBehaviour, stepped once per frame.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly IEnumerator routine;
+        internal readonly MonoBehaviour owner;
+        internal bool done;
+        object wait;
+        float until;
+
+        internal Coroutine(IEnumerator routine, MonoBehaviour owner)
+        {
+            this.routine = routine;
+            this.owner = owner;
+        }
+
+        internal override bool Wait => !done;
+        internal bool Ready => Time.time >= until && !(wait is YieldInstruction y && y.Wait);
+
+        // Runs to the next yield; a yielded IEnumerator starts as a nested coroutine to wait on.
+        internal void Step()
+        {
+            try
+            {
+                if (routine.MoveNext())
+                {
+                    wait = routine.Current;
+                    until = wait is WaitForSeconds s ? Time.time + s.seconds : 0f;
+                    if (wait is IEnumerator e)
+                    {
+                        wait = owner.StartCoroutine(e);
+                    }
+                    return;
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+            }
+            End();
+        }
+
+        internal void End()
+        {
+            done = true;
+            EngineHost.running.Remove(this);
+        }
+    }
+}
