@@ -1,0 +1,23 @@
+/*
+ * Starts the game as the engine would: builds the scene, wakes it and runs frames until the game
+ * quits or the frame count given as the first argument (default 300) has run.
+ */
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
+        GameScene.Build(Path.Combine(AppContext.BaseDirectory, "Data"));
+        StrawberryDataLoader loader = StrawberryDataLoader.Instance;
+        for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+        {
+            EngineHost.RunFrame();
+        }
+        Application.Quit();
+        return 0;
+    }
+}
