@@ -368,9 +368,9 @@ public class StrawberryOmniataManager : Manager<StrawberryOmniataManager>
 
     public void TrackTutorial(string stepId)
     {
-        // Every step other than "run" passes this test; "run" passes only when the stored run flag
-        // already reads 1.
-        var track = !stepId.Equals("run") || EncryptedPlayerPrefs.GetInt(kTrackRunOnceKey, 0) == 1;
+        // Every step other than "run" passes this test; "run" passes only until the stored run flag
+        // reads 1.
+        var track = !stepId.Equals("run") || EncryptedPlayerPrefs.GetInt(kTrackRunOnceKey, 0) == 0;
         // Nothing is sent unless the tutorial manager reports a first-time tutorial.
         if (Manager<StrawberryTutorialManager>.Get().firstTimeTutorial && track)
         {
