@@ -182,7 +182,53 @@ namespace UnityEngine
             }
         }
 
-        // Copies this subtree (fields copied shallowly); nothing wakes until the caller activates it.
+        static void CopyFields(object from, object to)
+        {
+            for (var ty = from.GetType(); ty != null; ty = ty.BaseType)
+            {
+                foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false))
+                    {
+                        f.SetValue(to, Copy(f.GetValue(from)));
+                    }
+                }
+            }
+        }
+
+        // As the engine's serializer does, a clone gets its own arrays, lists and plain
+        // [Serializable] class values (the game's, not engine Objects); anything else is shared.
+        static object Copy(object v)
+        {
+            var ty = v?.GetType();
+            if (v is Array a)
+            {
+                var r = Array.CreateInstance(ty.GetElementType(), a.Length);
+                for (int i = 0; i < a.Length; i++)
+                {
+                    r.SetValue(Copy(a.GetValue(i)), i);
+                }
+                return r;
+            }
+            if (v is System.Collections.IList l && ty.IsGenericType && ty.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var r = (System.Collections.IList)Activator.CreateInstance(ty);
+                foreach (var e in l)
+                {
+                    r.Add(Copy(e));
+                }
+                return r;
+            }
+            if (v == null || v is Object || !ty.IsClass || ty.Assembly == typeof(object).Assembly || !ty.IsDefined(typeof(SerializableAttribute), false))
+            {
+                return v;
+            }
+            var n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ty);
+            CopyFields(v, n);
+            return n;
+        }
+
+        // Copies this subtree (see Copy for the fields); nothing wakes until the caller activates it.
         internal GameObject Clone(Transform parent)
         {
             var g = new GameObject(name) { tag = tag, self = false };
@@ -197,16 +243,7 @@ namespace UnityEngine
             foreach (var c in comps.Where(c => !(c is Transform)))
             {
                 var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                for (var ty = c.GetType(); ty != null; ty = ty.BaseType)
-                {
-                    foreach (var f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (!f.IsDefined(typeof(NonSerializedAttribute), false))
-                        {
-                            f.SetValue(n, f.GetValue(c));
-                        }
-                    }
-                }
+                CopyFields(c, n);
                 n.go = g;
                 (n as Animation)?.CopyClips((Animation)c);
                 g.comps.Add(n);
