@@ -82,6 +82,7 @@ public class GameScene
         decoration.AddComponent<SpriteRenderer>();
         decoration.AddComponent<UIButton>();
         book.decorationPrototype = decoration.AddComponent<UIStickerDecoration>();
+        m.GetComponent<StrawberryStickersManager>().stickerMissingMaterial = new Material();
 
         GameObject r = Obj("UIRoot", u);
         r.AddComponent<StrawberryInterfaceSounds>();
