@@ -120,7 +120,31 @@ public class GameScene
 
         m.SetActive(true);
         u.SetActive(true);
+        RegisterCakeScenes();
         return scene;
+    }
+
+    // The cookbook scenes "cakes_group0".."cakes_group3", one per cookbook type: a root tagged
+    // CupCakeRoot holding one UICake per recipe of that type, named by its id. The recipes are
+    // read when the scene loads; they are laid out last first, as scene order is not the
+    // cookbook's order (the recipes manager sorts them).
+    static void RegisterCakeScenes()
+    {
+        foreach (StrawberryRecipesManager.CookbookTypes type in Enum.GetValues(typeof(StrawberryRecipesManager.CookbookTypes)))
+        {
+            EngineHost.RegisterScene("cakes_group" + (int)type, () =>
+            {
+                GameObject root = new GameObject("CakesGroup" + (int)type) { tag = "CupCakeRoot" };
+                StrawberryDataLoader.Recipe[] recipes = StrawberryDataLoader.Instance.GetSortedRecipes();
+                for (int i = recipes.Length - 1; i >= 0; i--)
+                {
+                    if (recipes[i].type == type)
+                    {
+                        Add<UICake>(recipes[i].id, root);
+                    }
+                }
+            });
+        }
     }
 
     static GameObject Obj(string name, GameObject parent)
