@@ -21,6 +21,8 @@ public static class TestGame
         Directory.CreateDirectory(folder);
         Application.persistentDataPath = folder;
         Application.internetReachability = NetworkReachability.NotReachable;
+        // The wallet is a plain object that outlives the engine's world: read the new folder.
+        StrawberryPersistentData.Instance.ReloadData();
         return folder;
     }
 
