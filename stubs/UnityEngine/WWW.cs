@@ -11,8 +11,6 @@ namespace UnityEngine
 {
     public sealed class WWW : YieldInstruction, IDisposable
     {
-        // HttpClient honours the standard HTTP proxy settings of the environment.
-        static readonly HttpClient http = new HttpClient();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task task;
 
@@ -42,6 +40,8 @@ namespace UnityEngine
                     bytes = File.ReadAllBytes(uri.LocalPath);
                     return;
                 }
+                // A client per request, so it takes the proxy setting (HttpClient.DefaultProxy) in force now.
+                using var http = new HttpClient();
                 var body = postData == null ? null : new ByteArrayContent(postData);
                 if (body != null)
                 {
