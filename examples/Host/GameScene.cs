@@ -118,6 +118,20 @@ public class GameScene
         Inactive("notificationsBadge", inApp);
         scene.uiRoot = r.AddComponent<UIRoot>();
 
+        // UIRoot's jobs: the shop tabs and in-app categories the go-to popups open, a notification
+        // popup (the back key passes it to the page), the sale's turning rays and the missions
+        // panels' enter and exit clips.
+        UIShopPage shopPage = u.transform.FindChild("ShopPage").GetComponent<UIShopPage>();
+        shopPage.tabs = new GameObject[] { Obj("FruitTab", shopPage.gameObject), Obj("DressTab", shopPage.gameObject) };
+        UIInAppPage inAppPage = u.transform.FindChild("InAppPage").GetComponent<UIInAppPage>();
+        inAppPage.categories = new GameObject[] { Obj("CoinsTab", inAppPage.gameObject), Obj("PacksTab", inAppPage.gameObject) };
+        u.transform.FindChild("NotifyCakeAvail").gameObject.AddComponent<UINotification>();
+        Add<UIRotationAnim>("Rays", sales.bigSalesIcon);
+        UIIngameMissions ingameMissions = Add<UIIngameMissions>("IngameMissions", r);
+        ingameMissions.panelsAnim = ingameMissions.gameObject.AddComponent<Animation>();
+        ingameMissions.panelsAnim.AddClip("GameMissionPanelAnimEnter", 0.5f);
+        ingameMissions.panelsAnim.AddClip("GameMissionPanelAnimExit", 0.5f);
+
         m.SetActive(true);
         u.SetActive(true);
         return scene;
