@@ -48,6 +48,14 @@ namespace UnityEngine
         // Awake (first time) and OnEnable, or OnDisable, down the subtree whose state just changed.
         internal void Activate(bool on)
         {
+            // As in the engine, deactivation stops and rewinds the object's animations.
+            if (!on)
+            {
+                foreach (var a in comps.OfType<Animation>())
+                {
+                    a.Stop();
+                }
+            }
             foreach (var m in comps.OfType<MonoBehaviour>().ToArray())
             {
                 if (on)
