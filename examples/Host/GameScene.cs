@@ -112,6 +112,10 @@ public class GameScene
             row.prizeIcon = Add<SpriteRenderer>("Prize", row.gameObject);
             Obj("rays", row.prizeIcon.gameObject);
         }
+        // The in-run counters replay "counter_inc" on their holders while a mission prize counts up.
+        ingame.tfScore.transform.parent.gameObject.AddComponent<Animation>();
+        ingame.tfCoins.transform.parent.gameObject.AddComponent<Animation>();
+
         GameObject inApp = Obj("InAppButton", r);
         inApp.AddComponent<UIButton>();
         inApp.AddComponent<Animation>().AddClip("bounce", 1f);
