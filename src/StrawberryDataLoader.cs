@@ -263,9 +263,8 @@ public class StrawberryDataLoader : Manager<StrawberryDataLoader>
                     Debug.Log("Downloaded configuration INVALID!");
                     ParseConfigXML(configuration.text, false);
                     ParseLocalizationXML(localization.text, false);
-                    return;
                 }
-
+                else
                 using (MemoryStream ms = new MemoryStream())
                 {
                     configZipEntry.Extract(ms);
