@@ -31,13 +31,4 @@ public class GooglePlayServicesManager : Manager<GooglePlayServicesManager>
         File.WriteAllBytes(SavedGamePath(snapshotName), data);
         onDone(true);
     }
-
-    /// <summary>
-    /// The snapshot's bytes, or null when none was saved.
-    /// </summary>
-    public byte[] LoadSavedGame(string snapshotName)
-    {
-        string path = SavedGamePath(snapshotName);
-        return File.Exists(path) ? File.ReadAllBytes(path) : null;
-    }
 }

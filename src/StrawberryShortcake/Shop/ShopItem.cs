@@ -72,24 +72,7 @@ namespace StrawberryShortcake.Shop
         }
 
         /// <summary>
-        /// Pays the price in coins and gives the item; false, paying nothing, when it is locked,
-        /// already owned or the coins are short.
-        /// </summary>
-        public bool Buy()
-        {
-            StrawberryPersistentData wallet = StrawberryPersistentData.Instance;
-            int coins = wallet.GetTotalCoins();
-            if (locked || owned || coins < price)
-            {
-                return false;
-            }
-            wallet.SetTotalCoins(coins - price);
-            Give();
-            return true;
-        }
-
-        /// <summary>
-        /// Gives the item for free (bought, or in a pack): it becomes owned.
+        /// Gives the item (in a pack): it becomes owned.
         /// </summary>
         public virtual void Give()
         {
