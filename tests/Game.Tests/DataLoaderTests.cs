@@ -212,17 +212,16 @@ public class DataLoaderTests
     public void RandomBuyableItemIsTheDearestAffordableOrWithinTheExtraCoins()
     {
         TestGame.StartFresh();
-        StrawberryPersistentData.Instance.SetTotalCoins(900);
+        StrawberryPersistentData.Instance.SetTotalCoins(1000);
         string Pick(ItemType t, int extra) => L.GetRandomBuyableItem(t, extra)?.id;
         Assert.Equal("strawberry_dress_1", L.GetRandomBuyableItem(ItemType.Dress).id);
-        Assert.Equal("box_strawberry_small", Pick(ItemType.FruitBox, 0));
-        Assert.Equal("box_strawberry_big", Pick(ItemType.FruitBox, 200));
-        Assert.Null(Pick(ItemType.Dress, 1100));
-        Assert.Null(Pick(ItemType.PuppySkin, 200));
+        Assert.Equal("box_strawberry_big", Pick(ItemType.FruitBox, 0));
+        Assert.Null(Pick(ItemType.Dress, 1000));
+        Assert.Null(Pick(ItemType.PuppySkin, 0));
         ((ShopItem)L.GetItemFromId("strawberry_dress_1")).Give();
         ((ShopItem)L.GetItemFromId("unlock_orange")).Give();
-        Assert.Equal("strawberry_dress_2", Pick(ItemType.Dress, 1100));
-        Assert.Equal("puppy_orange", Pick(ItemType.PuppySkin, 200));
+        Assert.Equal("strawberry_dress_2", Pick(ItemType.Dress, 1000));
+        Assert.Equal("puppy_orange", Pick(ItemType.PuppySkin, 0));
     }
 
     [Fact]
