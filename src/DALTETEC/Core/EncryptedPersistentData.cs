@@ -2,8 +2,6 @@
  * Persistent data backend that stores every value through EncryptedPlayerPrefs under the same
  * key and kind, so code reading EncryptedPlayerPrefs sees what was written here.
  */
-using System;
-
 namespace DALTETEC.Core
 {
     public class EncryptedPersistentData : PersistentData
@@ -26,11 +24,6 @@ namespace DALTETEC.Core
         public override void SetBool(string key, bool value)
         {
             EncryptedPlayerPrefs.SetBool(key, value);
-        }
-
-        public override void SetUtcDate(string key, DateTime value)
-        {
-            EncryptedPlayerPrefs.SetUtcDate(key, value);
         }
 
         public override void Save()

@@ -2,8 +2,6 @@
  * The local persistent store behind the game's saved values. Implementation is the backend in
  * use (the game sets an EncryptedPersistentData); synced data is copied into it by kind and key.
  */
-using System;
-
 namespace DALTETEC.Core
 {
     public abstract class PersistentData
@@ -14,7 +12,6 @@ namespace DALTETEC.Core
         public abstract void SetFloat(string key, float value);
         public abstract void SetString(string key, string value);
         public abstract void SetBool(string key, bool value);
-        public abstract void SetUtcDate(string key, DateTime value);
 
         /// <summary>
         /// Flushes the written values to storage.

@@ -5,7 +5,6 @@
  * OverridePersistentData copies every value into PersistentData.Implementation, after which
  * the parts reload their state from local storage.
  */
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -19,7 +18,6 @@ namespace DALTETEC.Core
         private const byte kFloat = 1;
         private const byte kString = 2;
         private const byte kBool = 3;
-        private const byte kDate = 4;
 
         private Dictionary<string, object> values = new Dictionary<string, object>();
         private Stream output;
@@ -53,11 +51,6 @@ namespace DALTETEC.Core
         public void SetBool(string key, bool value)
         {
             values[key] = value;
-        }
-
-        public void SetUtcDate(string key, DateTime value)
-        {
-            values[key] = value.ToUniversalTime();
         }
 
         public int GetInt(string key, int defaultValue)
@@ -94,15 +87,10 @@ namespace DALTETEC.Core
                         writer.Write(kString);
                         writer.Write((string)value);
                     }
-                    else if (value is bool)
+                    else
                     {
                         writer.Write(kBool);
                         writer.Write((bool)value);
-                    }
-                    else
-                    {
-                        writer.Write(kDate);
-                        writer.Write(((DateTime)value).Ticks);
                     }
                 }
             }
@@ -125,8 +113,7 @@ namespace DALTETEC.Core
                         case kInt: values[key] = reader.ReadInt32(); break;
                         case kFloat: values[key] = reader.ReadSingle(); break;
                         case kString: values[key] = reader.ReadString(); break;
-                        case kBool: values[key] = reader.ReadBoolean(); break;
-                        default: values[key] = new DateTime(reader.ReadInt64(), DateTimeKind.Utc); break;
+                        default: values[key] = reader.ReadBoolean(); break;
                     }
                 }
             }
@@ -153,13 +140,9 @@ namespace DALTETEC.Core
                 {
                     target.SetString(pair.Key, (string)value);
                 }
-                else if (value is bool)
-                {
-                    target.SetBool(pair.Key, (bool)value);
-                }
                 else
                 {
-                    target.SetUtcDate(pair.Key, (DateTime)value);
+                    target.SetBool(pair.Key, (bool)value);
                 }
             }
             target.Save();
