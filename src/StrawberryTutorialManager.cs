@@ -2,9 +2,11 @@
  * Keeps which tutorials are pending or running, in EncryptedPlayerPrefs. A new install starts
  * with the first-time (controls) tutorial, and the daily bonus waits until it is over; the end of
  * the first run ends it. The sticker book and cook lab tutorial flags are stored state.
- * OnReloadData re-reads the state after cloud data replaced local storage.
+ * The flags also go into the loader's sync data, so the cloud copy carries them; OnReloadData
+ * re-reads the state after cloud data replaced local storage.
  */
 using UnityEngine;
+using DALTETEC.Core;
 
 public class StrawberryTutorialManager : Manager<StrawberryTutorialManager>
 {
@@ -34,6 +36,16 @@ public class StrawberryTutorialManager : Manager<StrawberryTutorialManager>
         stickerTutorialActive = EncryptedPlayerPrefs.GetBool(kStickerKey, false);
         cooklabTutorialActive = EncryptedPlayerPrefs.GetBool(kCooklabKey, false);
         canShowDailyAfterTutorial = EncryptedPlayerPrefs.GetBool(kDailyKey, false);
+        Sync();
+    }
+
+    void Sync()
+    {
+        StreamedPersistentData syncData = StrawberryDataLoader.Get().GetSyncData();
+        syncData.SetBool(kFirstTimeKey, firstTimeTutorial);
+        syncData.SetBool(kStickerKey, stickerTutorialActive);
+        syncData.SetBool(kCooklabKey, cooklabTutorialActive);
+        syncData.SetBool(kDailyKey, canShowDailyAfterTutorial);
     }
 
     // Sent by StrawberryGame to the managers when a run really ends.
@@ -46,6 +58,7 @@ public class StrawberryTutorialManager : Manager<StrawberryTutorialManager>
             EncryptedPlayerPrefs.SetBool(kFirstTimeKey, false);
             EncryptedPlayerPrefs.SetBool(kDailyKey, true);
             EncryptedPlayerPrefs.Save();
+            Sync();
         }
     }
 }
