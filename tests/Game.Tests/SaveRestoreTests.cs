@@ -29,7 +29,8 @@ public class SaveRestoreTests
 
     static byte[] SavedGame()
     {
-        return GooglePlayServicesManager.Instance.LoadSavedGame("save");
+        string file = Path.Combine(Application.persistentDataPath, "savedgame_save");
+        return File.Exists(file) ? File.ReadAllBytes(file) : null;
     }
 
     // A game started again after its first run (the first-time tutorial ends there), with
