@@ -1,7 +1,7 @@
 /*
  * Which fruits (characters) are unlocked, from the shop's UnlockFruit items, and which character
- * is selected: its fruit is kept in EncryptedPlayerPrefs ("scf"), the first fruit of fruitsOrder
- * until one is selected.
+ * is selected: its fruit is read from EncryptedPlayerPrefs ("scf"), the first fruit of fruitsOrder
+ * while none is stored.
  */
 using System.Collections.Generic;
 using StrawberryShortcake.Shop;
@@ -52,20 +52,6 @@ public class StrawberryShopItemsManager : Manager<StrawberryShopItemsManager>
     public FruitType GetSelectedCharacterFruit()
     {
         return (FruitType)EncryptedPlayerPrefs.GetInt(kSelectedCharacterKey, (int)ShopUtils.GetFruitTypeByIndex(0));
-    }
-
-    /// <summary>
-    /// Selects the character of a fruit; false, changing nothing, while the fruit is locked.
-    /// </summary>
-    public bool SelectCharacter(FruitType fruit)
-    {
-        if (!IsFruitUnlocked(fruit))
-        {
-            return false;
-        }
-        EncryptedPlayerPrefs.SetInt(kSelectedCharacterKey, (int)fruit);
-        EncryptedPlayerPrefs.Save();
-        return true;
     }
 
     /// <summary>
