@@ -1,10 +1,8 @@
 /*
- * A pickup on the track. Its type says what it gives (coins, the character's fruit) or which
- * boost it starts; boosts are upgraded in the shop (<boosts> in the configuration).
+ * A pickup on the track. Only its Type is used: what a pickup gives (coins, the character's
+ * fruit) or which boost it starts; boosts are upgraded in the shop (<boosts> in the configuration).
  */
-using UnityEngine;
-
-public class StrawberryBonus : MonoBehaviour
+public class StrawberryBonus
 {
     public enum Type
     {
@@ -14,6 +12,4 @@ public class StrawberryBonus : MonoBehaviour
         Multiplier,
         Shield
     }
-
-    public Type type;
 }
