@@ -1,5 +1,5 @@
 /*
- * The sticker book page. On entering it loads every deck's decorations, then shows the current
+ * The sticker book page. On entering it loads every deck's decorations, then shows the first
  * deck's pages: stickers won since the last visit are attached one by one, decorations placed on
  * the page are shown, and the scroller offers the decorations owned but not yet placed. A
  * decoration is dragged with the finger from the scroller or the page; dropped near the scroller
@@ -16,7 +16,6 @@ public class UIStickerBookPage : UIPage
     public Animation pageAnimated;                 //page-turn animation, active while a page turns
     public UIScroller scroller;
     public UIStickerDecoration decorationPrototype;
-    public string deckId;                          //deck to show; the first one when empty
     public float scrollerSpacing = 1.2f;
     public float dropDistance = 1f;                //drops this close to the scroller put it back
     public float attachTime = 0.5f;                //seconds per sticker attached
@@ -70,7 +69,7 @@ public class UIStickerBookPage : UIPage
             deck.GetAllDecorations(decorations);
         }
 
-        currentDeck = string.IsNullOrEmpty(deckId) ? decks[0] : manager.GetDeckById(deckId);
+        currentDeck = decks[0];
         decorationsLoaded = false;
         manager.OnEnterStickersBook(OnDecorationsLoaded);
     }
