@@ -9,19 +9,7 @@ public class SoundsManager
     const string kSoundsKey = "sounds_on";
     const string kMusicKey = "music_on";
 
-    static SoundsManager instance;
-
-    public static SoundsManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new SoundsManager();
-            }
-            return instance;
-        }
-    }
+    public static readonly SoundsManager Instance = new SoundsManager();
 
     public bool SoundsActive
     {

@@ -8,19 +8,7 @@ public class StrawberryFeats
 {
     const string kMissionsRewardedKey = "feat_missions";
 
-    static StrawberryFeats instance;
-
-    public static StrawberryFeats Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new StrawberryFeats();
-            }
-            return instance;
-        }
-    }
+    public static readonly StrawberryFeats Instance = new StrawberryFeats();
 
     public void OnMissionRewarded(string missionId)
     {

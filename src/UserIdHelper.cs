@@ -8,19 +8,7 @@ public class UserIdHelper
 {
     const string kUserIdKey = "user_id";
 
-    static UserIdHelper instance;
-
-    public static UserIdHelper Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new UserIdHelper();
-            }
-            return instance;
-        }
-    }
+    public static readonly UserIdHelper Instance = new UserIdHelper();
 
     public string GetUserId()
     {
