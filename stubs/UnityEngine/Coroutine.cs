@@ -10,7 +10,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal bool done;
         object wait;
-        float until;
 
         internal Coroutine(IEnumerator routine, MonoBehaviour owner)
         {
@@ -19,7 +18,7 @@ namespace UnityEngine
         }
 
         internal override bool Wait => !done;
-        internal bool Ready => Time.time >= until && !(wait is YieldInstruction y && y.Wait);
+        internal bool Ready => !(wait is YieldInstruction y && y.Wait);
 
         // Runs to the next yield; a yielded IEnumerator starts as a nested coroutine to wait on.
         internal void Step()
@@ -29,7 +28,6 @@ namespace UnityEngine
                 if (routine.MoveNext())
                 {
                     wait = routine.Current;
-                    until = wait is WaitForSeconds s ? Time.time + s.seconds : 0f;
                     if (wait is IEnumerator e)
                     {
                         wait = owner.StartCoroutine(e);

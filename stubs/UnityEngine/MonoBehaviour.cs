@@ -92,13 +92,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public void Invoke(string methodName, float time) => StartCoroutine(Later(methodName, time));
-
-        IEnumerator Later(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Call(methodName);
-        }
     }
 }
