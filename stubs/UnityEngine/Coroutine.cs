@@ -10,6 +10,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal bool done;
         object wait;
+        int frame;
 
         internal Coroutine(IEnumerator routine, MonoBehaviour owner)
         {
@@ -18,7 +19,10 @@ namespace UnityEngine
         }
 
         internal override bool Wait => !done;
-        internal bool Ready => !(wait is YieldInstruction y && y.Wait);
+
+        // Only WaitForEndOfFrame and a nested coroutine resume in the frame they were yielded in;
+        // anything else waits for a later frame.
+        internal bool Ready => (frame < Time.frameCount || wait is WaitForEndOfFrame || wait is Coroutine) && !(wait is YieldInstruction y && y.Wait);
 
         // Runs to the next yield; a yielded IEnumerator starts as a nested coroutine to wait on.
         internal void Step()
@@ -28,6 +32,7 @@ namespace UnityEngine
                 if (routine.MoveNext())
                 {
                     wait = routine.Current;
+                    frame = Time.frameCount;
                     if (wait is IEnumerator e)
                     {
                         wait = owner.StartCoroutine(e);
