@@ -19,6 +19,7 @@ namespace UnityEngine
         }
 
         internal override bool Wait => !done;
+        internal bool EndOfFrame => wait is WaitForEndOfFrame;
 
         // Only WaitForEndOfFrame and a nested coroutine resume in the frame they were yielded in;
         // anything else waits for a later frame.

@@ -39,8 +39,8 @@ namespace UnityEngine
             }
         }
 
-        // Time and input move on; pending scene loads build; Start, Update, animations, LateUpdate;
-        // then each waiting coroutine resumes once; then the objects Destroy marked for now die.
+        // Time and input move on; pending scene loads build; Start, Update, coroutines, animations,
+        // LateUpdate, end-of-frame coroutines; then the objects Destroy marked for now die.
         public static void RunFrame()
         {
             Time.frameCount++;
@@ -63,6 +63,7 @@ namespace UnityEngine
             {
                 m.Call("Update");
             }
+            Resume(false);
             foreach (var a in Live<Animation>().Where(a => a.enabled))
             {
                 a.Advance(FrameTime);
@@ -71,14 +72,21 @@ namespace UnityEngine
             {
                 m.Call("LateUpdate");
             }
-            foreach (var c in running.ToArray().Where(c => !c.done && c.Ready))
-            {
-                c.Step();
-            }
+            Resume(true);
             foreach (var d in doomed.ToArray().Where(d => d.t <= Time.time))
             {
                 doomed.Remove(d);
                 Object.DestroyImmediate(d.o);
+            }
+        }
+
+        // Each ready coroutine resumes once: those waiting on WaitForEndOfFrame at the end of the
+        // frame, the others right after Update.
+        static void Resume(bool endOfFrame)
+        {
+            foreach (var c in running.ToArray().Where(c => !c.done && c.EndOfFrame == endOfFrame && c.Ready))
+            {
+                c.Step();
             }
         }
 
