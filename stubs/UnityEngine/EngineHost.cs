@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal static readonly List<Coroutine> running = new List<Coroutine>();
         internal static readonly List<Action> loads = new List<Action>();
-        internal static readonly List<(Object o, float t)> doomed = new List<(Object o, float t)>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
         // Game time added by each frame.
@@ -40,7 +39,7 @@ namespace UnityEngine
         }
 
         // Time and input move on; pending scene loads build; Start, Update, coroutines, animations,
-        // LateUpdate, end-of-frame coroutines; then the objects Destroy marked for now die.
+        // LateUpdate, end-of-frame coroutines.
         public static void RunFrame()
         {
             Time.frameCount++;
@@ -73,11 +72,6 @@ namespace UnityEngine
                 m.Call("LateUpdate");
             }
             Resume(true);
-            foreach (var d in doomed.ToArray().Where(d => d.t <= Time.time))
-            {
-                doomed.Remove(d);
-                Object.DestroyImmediate(d.o);
-            }
         }
 
         // Each ready coroutine resumes once: those waiting on WaitForEndOfFrame at the end of the
@@ -99,7 +93,6 @@ namespace UnityEngine
             }
             running.Clear();
             loads.Clear();
-            doomed.Clear();
             Input.Clear();
             Time.time = Time.deltaTime = 0f;
             Time.frameCount = 0;

@@ -25,33 +25,18 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        // Destroyed at the end of the frame in which Time.time reaches now + t.
-        public static void Destroy(Object obj, float t = 0f) => EngineHost.doomed.Add((obj, Time.time + t));
-
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
         {
             if (obj == null)
             {
                 return;
             }
-            var g = obj as GameObject;
-            var c = obj as Component;
-            if (g != null)
-            {
-                bool act = g.activeInHierarchy;
-                g.transform.p?.kids.Remove(g.transform);
-                g.transform.p = null;
-                g.Kill(act);
-            }
-            else if (c != null)
-            {
-                c.go.comps.Remove(c);
-                c.Kill(c.go.activeInHierarchy);
-            }
-            else
-            {
-                obj.dead = true;
-            }
+            // The code destroys only GameObjects.
+            var g = (GameObject)obj;
+            bool act = g.activeInHierarchy;
+            g.transform.p?.kids.Remove(g.transform);
+            g.transform.p = null;
+            g.Kill(act);
         }
 
         // Only additive loads exist here, so no scene ever unloads: every object already survives.
@@ -59,18 +44,17 @@ namespace UnityEngine
         {
         }
 
-        public static Object Instantiate(Object original)
+        // Clones a GameObject, or a component's GameObject giving back the clone's component.
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
+
+        static Object Clone(Object original)
         {
             var c = original as Component;
             if (c != null)
             {
-                return ((GameObject)Instantiate(c.go)).comps[c.go.comps.IndexOf(c)];
+                return ((GameObject)Clone(c.go)).comps[c.go.comps.IndexOf(c)];
             }
-            var s = original as GameObject;
-            if (s == null)
-            {
-                return (Object)original.MemberwiseClone();
-            }
+            var s = (GameObject)original;
             var g = s.Clone(null);
             g.name = s.name + "(Clone)";
             g.transform.localPosition = s.transform.position;
@@ -82,10 +66,6 @@ namespace UnityEngine
             }
             return g;
         }
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-
-        public static T FindObjectOfType<T>() where T : Object => EngineHost.Live<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.Live<T>().ToArray();
     }
