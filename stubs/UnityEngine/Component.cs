@@ -27,9 +27,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.BroadcastMessage(methodName, value, options);
-
         internal void Kill(bool act)
         {
             var m = this as MonoBehaviour;

@@ -13,10 +13,6 @@ namespace UnityEngine
         readonly Transform t;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -144,11 +140,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            Deliver(GetComponentsInChildren<MonoBehaviour>(), methodName, value, options);
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
         static void Deliver(IEnumerable<MonoBehaviour> to, string methodName, object value, SendMessageOptions options)
         {
             bool got = false;
@@ -164,11 +155,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => EngineHost.all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.all.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+        public static GameObject FindGameObjectWithTag(string tag) => EngineHost.all.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 
         // OnDisable/OnDestroy on every component of the subtree; act: it was active in the hierarchy.
         internal void Kill(bool act)
