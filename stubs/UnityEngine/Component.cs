@@ -10,9 +10,7 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public Animation animation => go.animation;
-        public Renderer renderer => go.renderer;
 
         public T GetComponent<T>() => go.GetComponent<T>();
 
