@@ -1,10 +1,9 @@
 // Stand-in for the engine's Transform: position, rotation and scale in a parent/child tree.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform p;
         internal readonly List<Transform> kids = new List<Transform>();
@@ -17,7 +16,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => p; set => SetParent(value); }
-        public int childCount => kids.Count;
 
         public Vector3 position
         {
@@ -49,8 +47,8 @@ namespace UnityEngine
 
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 
-        // Moves under a new parent (null: the root), keeping the world placement unless told not to.
-        public void SetParent(Transform parent, bool worldPositionStays = true)
+        // Moves under a new parent (null: the root), keeping the world placement.
+        void SetParent(Transform parent)
         {
             bool was = go.activeInHierarchy;
             Vector3 wp = position, ws = lossyScale;
@@ -58,19 +56,14 @@ namespace UnityEngine
             p?.kids.Remove(this);
             p = parent;
             parent?.kids.Add(this);
-            if (worldPositionStays)
-            {
-                position = wp;
-                rotation = wr;
-                localScale = Div(ws, p == null ? Vector3.one : p.lossyScale);
-            }
+            position = wp;
+            rotation = wr;
+            localScale = Div(ws, p == null ? Vector3.one : p.lossyScale);
             if (go.self && was != go.activeInHierarchy)
             {
                 go.Activate(!was);
             }
         }
-
-        public void Rotate(Vector3 eulerAngles) => localRotation = localRotation * Quaternion.Euler(eulerAngles);
 
         // A direct child by name, or a '/'-separated path of them; inactive ones too; null if absent.
         public Transform FindChild(string name)
@@ -82,11 +75,5 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform Find(string name) => FindChild(name);
-
-        public Transform GetChild(int index) => kids[index];
-
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
     }
 }
