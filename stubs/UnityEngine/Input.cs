@@ -10,15 +10,10 @@ namespace UnityEngine
         static List<KeyCode> keys = new List<KeyCode>();
         static Touch[] now = new Touch[0];
 
-        // A queued key was pressed and released within the frame: down, held and up all at once.
+        // A queued key was pressed and released within the frame.
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
-
-        public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
-
         public static int touchCount => now.Length;
-        public static Touch[] touches => (Touch[])now.Clone();
 
         public static Touch GetTouch(int index) => now[index];
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
-        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+        static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         public static int Max(int a, int b) => Math.Max(a, b);
 
@@ -24,10 +24,6 @@ namespace UnityEngine
         public static float Min(float a, float b) => Math.Min(a, b);
 
         public static float Floor(float f) => (float)Math.Floor(f);
-
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 

@@ -1,12 +1,11 @@
-// Stand-in for the engine's ParticleSystem: an effect that is playing or not (nothing is drawn here).
+// Stand-in for the engine's ParticleSystem: a particle effect (nothing is drawn here).
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
+        // Nothing is drawn here, so playing the effect has nothing to show.
+        public void Play()
+        {
+        }
     }
 }

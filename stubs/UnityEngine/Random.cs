@@ -1,4 +1,4 @@
-// Stand-in for the engine's Random: Range over ints (max excluded) and floats.
+// Stand-in for the engine's Random: Range over ints (max excluded).
 namespace UnityEngine
 {
     public static class Random
@@ -6,7 +6,5 @@ namespace UnityEngine
         static readonly System.Random r = new System.Random();
 
         public static int Range(int min, int max) => max > min ? r.Next(min, max) : min;
-
-        public static float Range(float min, float max) => min + (float)r.NextDouble() * (max - min);
     }
 }
