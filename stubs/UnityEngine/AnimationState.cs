@@ -7,7 +7,7 @@ namespace UnityEngine
         public float speed = 1f;
         public bool enabled;
 
-        public float length { get; internal set; } = 1f;
+        internal float length = 1f;
 
         public float normalizedTime { get => time / length; set => time = value * length; }
     }

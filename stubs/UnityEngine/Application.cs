@@ -24,9 +24,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } =
             Environment.GetEnvironmentVariable("GAME_INTERNET") == "1" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-
         // Tells live scripts, then leaves EngineHost.QuitRequested set for the frame runner.
         public static void Quit()
         {

@@ -1,6 +1,4 @@
 // Stand-in for the engine's TextAsset: a text file the host hands to the scripts.
-using System.Text;
-
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -11,6 +9,5 @@ namespace UnityEngine
         }
 
         public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
     }
 }
