@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
         // Game time added by each frame.
-        public static float FrameTime = 1f / 30f;
+        const float FrameTime = 1f / 30f;
 
         // Set by Application.Quit; the host stops running frames when it sees it.
         public static bool QuitRequested { get; internal set; }
@@ -25,8 +25,6 @@ namespace UnityEngine
         public static void QueueKeyUp(KeyCode key) => Input.nextKeys.Add(key);
 
         public static void QueueTouch(Touch touch) => Input.nextTouches.Add(touch);
-
-        public static void SetFocus(bool focus) => Send("OnApplicationFocus", focus);
 
         public static void Pause(bool pause) => Send("OnApplicationPause", pause);
 
