@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public float time;
         public float speed = 1f;
-        public bool enabled;
+        internal bool enabled;
 
         internal float length = 1f;
 
