@@ -30,7 +30,7 @@ namespace UnityEngine
             var m = this as MonoBehaviour;
             if (m != null)
             {
-                if (act && m.enabled)
+                if (act)
                 {
                     m.Call("OnDisable");
                 }

@@ -61,7 +61,7 @@ namespace UnityEngine
                 m.Call("Update");
             }
             Resume(false);
-            foreach (var a in Live<Animation>().Where(a => a.enabled))
+            foreach (var a in Live<Animation>())
             {
                 a.Advance(FrameTime);
             }

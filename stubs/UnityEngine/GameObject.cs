@@ -60,10 +60,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    if (m.enabled)
-                    {
-                        m.Call("OnDisable");
-                    }
+                    m.Call("OnDisable");
                     m.StopAllCoroutines();
                 }
             }

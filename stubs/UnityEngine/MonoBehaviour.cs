@@ -12,7 +12,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         [NonSerialized] internal bool awake, started;
 
-        internal bool On => !dead && enabled && go.activeInHierarchy;
+        internal bool On => !dead && go.activeInHierarchy;
 
         internal void Wake()
         {
