@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => o != null;
-
         public override bool Equals(object o) => o is Object b ? this == b : o == null && dead;
 
         public override int GetHashCode() => base.GetHashCode();
