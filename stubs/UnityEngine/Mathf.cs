@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static int Min(int a, int b) => Math.Min(a, b);
 
-        public static float Min(float a, float b) => Math.Min(a, b);
-
         public static float Floor(float f) => (float)Math.Floor(f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
