@@ -42,7 +42,6 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = FrameTime;
-            Time.time += FrameTime;
             Input.Next();
             var l = loads.ToArray();
             loads.Clear();
@@ -82,7 +81,7 @@ namespace UnityEngine
             }
         }
 
-        // Between tests: destroys every live object, drops queued input and loads, time back to 0.
+        // Between tests: destroys every live object, drops queued input and loads, frames counted from 0.
         public static void Reset()
         {
             foreach (var g in all.Where(g => g.transform.parent == null).ToArray())
@@ -92,7 +91,7 @@ namespace UnityEngine
             running.Clear();
             loads.Clear();
             Input.Clear();
-            Time.time = Time.deltaTime = 0f;
+            Time.deltaTime = 0f;
             Time.frameCount = 0;
             QuitRequested = false;
         }
