@@ -1,4 +1,4 @@
-// Stand-in for the interstitial/video ads service: it keeps its settings and the ad-free days after a purchase, and shows no ads.
+// Stand-in for the interstitial/video ads service: it keeps its trigger points and the ad-free days after a purchase, and shows no ads.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,17 +9,11 @@ public class StrawberryChartboostManager : Manager<StrawberryChartboostManager>
     // Day number (days since 0001-01-01, UTC) from which ads may show again.
     const string kAdsFreeUntilKey = "cbfu";
 
-    public bool enableChartboost;
-    public int disableDays;
-    public int limitPerSession;
-    public int limitPerDay;
-    public int videoLimitPerDay;
-    public bool videoFirst;
-    public int timeMinAfterLastInterstitial;
-    public int timeAfterGameLaunch;
+    bool enableChartboost;
+    int disableDays;
     // Trigger point id -> enabled.
     public Dictionary<string, bool> triggerPoints = new Dictionary<string, bool>();
-    public int adsFreeUntil;
+    int adsFreeUntil;
 
     public static StrawberryChartboostManager Instance
     {
@@ -36,12 +30,6 @@ public class StrawberryChartboostManager : Manager<StrawberryChartboostManager>
     {
         this.enableChartboost = enableChartboost;
         this.disableDays = disableDays;
-        this.limitPerSession = limitPerSession;
-        this.limitPerDay = limitPerDay;
-        this.videoLimitPerDay = videoLimitPerDay;
-        this.videoFirst = videoFirst;
-        this.timeMinAfterLastInterstitial = timeMinAfterLastInterstitial;
-        this.timeAfterGameLaunch = timeAfterGameLaunch;
     }
 
     public void SetTriggerPoint(string id, bool enabled, int probability, int counterMin, int counterMax)

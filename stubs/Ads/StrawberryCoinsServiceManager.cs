@@ -1,12 +1,10 @@
-// Stand-in for the rewarded-video coins service: it keeps its settings; no videos play on this machine.
+// Stand-in for the rewarded-video coins service: it keeps the coins a video gives; no videos play on this machine.
 using UnityEngine;
 
 public class StrawberryCoinsServiceManager : Manager<StrawberryCoinsServiceManager>
 {
-    public int videoLimitPerDay;
+    int videoLimitPerDay;
     public int coinsForVideo;
-    public int saveMeWithVideoLimit;
-    public bool translationsReady;
 
     public static StrawberryCoinsServiceManager Instance
     {
@@ -17,12 +15,10 @@ public class StrawberryCoinsServiceManager : Manager<StrawberryCoinsServiceManag
     {
         this.videoLimitPerDay = videoLimitPerDay;
         this.coinsForVideo = coinsForVideo;
-        this.saveMeWithVideoLimit = saveMeWithVideoLimit;
     }
 
     public void OnTranslationsReady()
     {
-        translationsReady = true;
         Debug.Log("Video coins: " + coinsForVideo + " coins a video, " + videoLimitPerDay + " a day");
     }
 }

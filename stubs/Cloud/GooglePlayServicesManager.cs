@@ -18,7 +18,7 @@ public class GooglePlayServicesManager : Manager<GooglePlayServicesManager>
         Debug.Log("Play services: signed in as the local player");
     }
 
-    public static string SavedGamePath(string snapshotName)
+    static string SavedGamePath(string snapshotName)
     {
         return Path.Combine(Application.persistentDataPath, "savedgame_" + snapshotName);
     }

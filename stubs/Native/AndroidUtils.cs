@@ -1,8 +1,7 @@
-// Stand-in for the native Android plugin: window focus and version name come from fields the host sets.
+// Stand-in for the native Android plugin: window focus comes from a field the host or a test sets; the version name is this build's.
 public static class AndroidUtils
 {
     public static bool hasFocus = true;
-    public static string versionName = "1.0";
 
     public static bool HasFocus()
     {
@@ -11,6 +10,6 @@ public static class AndroidUtils
 
     public static string GetVersionName()
     {
-        return versionName;
+        return "1.0";
     }
 }

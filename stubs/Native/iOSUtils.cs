@@ -1,16 +1,13 @@
-// Stand-in for the native app-info plugin: bundle id and version come from fields the host may set.
+// Stand-in for the native app-info plugin: this build's bundle id and version.
 public static class iOSUtils
 {
-    public static string bundleIdentifier = "com.example.runner";
-    public static string versionString = "1.0";
-
     public static string GetBundleIdentifier()
     {
-        return bundleIdentifier;
+        return "com.example.runner";
     }
 
     public static string GetVersionString()
     {
-        return versionString;
+        return "1.0";
     }
 }

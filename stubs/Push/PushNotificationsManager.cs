@@ -3,8 +3,6 @@ using UnityEngine;
 
 public class PushNotificationsManager : Manager<PushNotificationsManager>
 {
-    public bool registered;
-
     public static PushNotificationsManager Instance
     {
         get { return Get(); }
@@ -12,7 +10,6 @@ public class PushNotificationsManager : Manager<PushNotificationsManager>
 
     public void Init()
     {
-        registered = true;
         Debug.Log("Push notifications: registered; none arrive on this machine");
     }
 }
