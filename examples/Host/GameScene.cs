@@ -70,7 +70,7 @@ public class GameScene
         missionsPopup.prizeMarks = new GameObject[] { Obj("Mark0", missionsPopup.gameObject), Obj("Mark1", missionsPopup.gameObject), Obj("Mark2", missionsPopup.gameObject) };
         missionsPopup.popupAnim = missionsPopup.gameObject.AddComponent<Animation>();
         UISalesPopup sales = Inactive("SalesPopup", u).AddComponent<UISalesPopup>();
-        u.transform.FindChild("SalesPopup").gameObject.AddComponent<UIPopup>();
+        sales.gameObject.AddComponent<UIPopup>();
         sales.tfText = Add<UITextField>("Text", sales.gameObject);
         sales.bigSalesIcon = Obj("BigSale", sales.gameObject);
         sales.smallSalesIcon = Obj("SmallSale", sales.gameObject);
