@@ -5,9 +5,9 @@ namespace UnityEngine
     {
         public float time;
         public float speed = 1f;
-        public bool enabled;
+        internal bool enabled;
 
-        public float length { get; internal set; } = 1f;
+        internal float length = 1f;
 
         public float normalizedTime { get => time / length; set => time = value * length; }
     }

@@ -10,9 +10,7 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public Animation animation => go.animation;
-        public Renderer renderer => go.renderer;
 
         public T GetComponent<T>() => go.GetComponent<T>();
 
@@ -27,15 +25,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.BroadcastMessage(methodName, value, options);
-
         internal void Kill(bool act)
         {
             var m = this as MonoBehaviour;
             if (m != null)
             {
-                if (act && m.enabled)
+                if (act)
                 {
                     m.Call("OnDisable");
                 }

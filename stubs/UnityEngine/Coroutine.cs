@@ -10,7 +10,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal bool done;
         object wait;
-        float until;
+        int frame;
 
         internal Coroutine(IEnumerator routine, MonoBehaviour owner)
         {
@@ -19,7 +19,11 @@ namespace UnityEngine
         }
 
         internal override bool Wait => !done;
-        internal bool Ready => Time.time >= until && !(wait is YieldInstruction y && y.Wait);
+        internal bool EndOfFrame => wait is WaitForEndOfFrame;
+
+        // Only WaitForEndOfFrame and a nested coroutine resume in the frame they were yielded in;
+        // anything else waits for a later frame.
+        internal bool Ready => (frame < Time.frameCount || wait is WaitForEndOfFrame || wait is Coroutine) && !(wait is YieldInstruction y && y.Wait);
 
         // Runs to the next yield; a yielded IEnumerator starts as a nested coroutine to wait on.
         internal void Step()
@@ -29,7 +33,7 @@ namespace UnityEngine
                 if (routine.MoveNext())
                 {
                     wait = routine.Current;
-                    until = wait is WaitForSeconds s ? Time.time + s.seconds : 0f;
+                    frame = Time.frameCount;
                     if (wait is IEnumerator e)
                     {
                         wait = owner.StartCoroutine(e);

@@ -10,11 +10,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal static readonly List<Coroutine> running = new List<Coroutine>();
         internal static readonly List<Action> loads = new List<Action>();
-        internal static readonly List<(Object o, float t)> doomed = new List<(Object o, float t)>();
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
         // Game time added by each frame.
-        public static float FrameTime = 1f / 30f;
+        const float FrameTime = 1f / 30f;
 
         // Set by Application.Quit; the host stops running frames when it sees it.
         public static bool QuitRequested { get; internal set; }
@@ -27,8 +26,6 @@ namespace UnityEngine
 
         public static void QueueTouch(Touch touch) => Input.nextTouches.Add(touch);
 
-        public static void SetFocus(bool focus) => Send("OnApplicationFocus", focus);
-
         public static void Pause(bool pause) => Send("OnApplicationPause", pause);
 
         public static void RunFrames(int n)
@@ -39,13 +36,12 @@ namespace UnityEngine
             }
         }
 
-        // Time and input move on; pending scene loads build; Start, Update, animations, LateUpdate;
-        // then each waiting coroutine resumes once; then the objects Destroy marked for now die.
+        // Time and input move on; pending scene loads build; Start, Update, coroutines, animations,
+        // LateUpdate, end-of-frame coroutines.
         public static void RunFrame()
         {
             Time.frameCount++;
             Time.deltaTime = FrameTime;
-            Time.time += FrameTime;
             Input.Next();
             var l = loads.ToArray();
             loads.Clear();
@@ -63,7 +59,8 @@ namespace UnityEngine
             {
                 m.Call("Update");
             }
-            foreach (var a in Live<Animation>().Where(a => a.enabled))
+            Resume(false);
+            foreach (var a in Live<Animation>())
             {
                 a.Advance(FrameTime);
             }
@@ -71,18 +68,20 @@ namespace UnityEngine
             {
                 m.Call("LateUpdate");
             }
-            foreach (var c in running.ToArray().Where(c => !c.done && c.Ready))
+            Resume(true);
+        }
+
+        // Each ready coroutine resumes once: those waiting on WaitForEndOfFrame at the end of the
+        // frame, the others right after Update.
+        static void Resume(bool endOfFrame)
+        {
+            foreach (var c in running.ToArray().Where(c => !c.done && c.EndOfFrame == endOfFrame && c.Ready))
             {
                 c.Step();
             }
-            foreach (var d in doomed.ToArray().Where(d => d.t <= Time.time))
-            {
-                doomed.Remove(d);
-                Object.DestroyImmediate(d.o);
-            }
         }
 
-        // Between tests: destroys every live object, drops queued input and loads, time back to 0.
+        // Between tests: destroys every live object, drops queued input and loads, frames counted from 0.
         public static void Reset()
         {
             foreach (var g in all.Where(g => g.transform.parent == null).ToArray())
@@ -91,9 +90,8 @@ namespace UnityEngine
             }
             running.Clear();
             loads.Clear();
-            doomed.Clear();
             Input.Clear();
-            Time.time = Time.deltaTime = 0f;
+            Time.deltaTime = 0f;
             Time.frameCount = 0;
             QuitRequested = false;
         }
