@@ -70,7 +70,6 @@ public class SaveRestoreTests
     static void Restore(string copy)
     {
         TestGame.StartFresh();
-        P.ReloadData();
         P.SetFruitQuantity(FruitType.Orange, 1);
         L.ReloadData(copy);
     }
