@@ -57,6 +57,7 @@ public class GameScene
         Inactive("StartPage", u).AddComponent<UIPage>().gameObject.SetActive(true);
         Inactive("ShopPage", u).AddComponent<UIShopPage>();
         Inactive("InAppPage", u).AddComponent<UIInAppPage>();
+        Inactive("CookbookPage", u).AddComponent<UICookbookPage>();
         foreach (string name in new string[] { "UnlockedPopup", "BadCakePopup", "LoadingPopup", "PausePopup", "NotifyCakeAvail" })
         {
             TextPopup<UIPopup>(name, u);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using StrawberryShortcake.Shop;
 using UnityEngine;
@@ -6,12 +7,6 @@ using C = StrawberryRecipesManager.CookbookTypes;
 
 public class RecipesTests
 {
-    class CakesProbe : MonoBehaviour
-    {
-        public int loaded;
-        void CakesLoaded() { loaded++; }
-    }
-
     static StrawberryRecipesManager Start()
     {
         TestGame.StartFresh();
@@ -54,8 +49,12 @@ public class RecipesTests
     public void BrowsingACategoryLoadsItsUnlockedRecipesSortedThenFreesThem()
     {
         StrawberryRecipesManager rm = Start();
-        CakesProbe probe = UIManager.Instance.ActivePage.gameObject.AddComponent<CakesProbe>();
+        UIManager.Instance.GoToPage("CookbookPage");
+        UIPage page = UIManager.Instance.ActivePage;
         Unlock("orange", "lemon");
+        TextWriter stderr = Console.Error;
+        StringWriter errors = new StringWriter();
+        Console.SetError(errors);
         rm.SetCurrentCookbookType(C.CupCakes);
         rm.StartLoadCakes();
         Assert.True(rm.IsLoading());
@@ -63,9 +62,17 @@ public class RecipesTests
 
         Assert.False(rm.IsLoading());
         Assert.Equal(new[] { "cupcake_2", "cupcake_1", "cupcake_0" }, rm.GetRecipesList().Select(c => c.name));
-        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UICake>().Length);
+        Assert.Equal(rm.GetRecipesList(), page.GetComponentsInChildren<UICake>());
         Assert.Null(GameObject.FindGameObjectWithTag("CupCakeRoot"));
-        Assert.Equal(1, probe.loaded);
+
+        // Another category replaces the page's cakes once the first is unloaded.
+        rm.StartUnloadCupcake();
+        rm.SetCurrentCookbookType(C.Cakes);
+        rm.StartLoadCakes();
+        EngineHost.RunFrames(3);
+        Console.SetError(stderr);
+        Assert.Equal(new[] { "cake_0" }, page.GetComponentsInChildren<UICake>().Select(c => c.name));
+        Assert.Equal("", errors.ToString());
 
         // An unload asked during a load waits for it, then frees every loaded recipe.
         rm.StartLoadCakes();
