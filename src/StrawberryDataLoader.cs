@@ -1360,6 +1360,7 @@ public class StrawberryDataLoader : Manager<StrawberryDataLoader>
             GooglePlayServicesManager.Instance.SaveOnSavedGames_UseUnmerged("save", System.Text.Encoding.ASCII.GetBytes(base64), (bool success) =>
             {
                 androidSaveIsInProgress = false;
+                if (success) EncryptedPlayerPrefs.SetInt(kVersionKey, newVersion);
             });
         }
     }

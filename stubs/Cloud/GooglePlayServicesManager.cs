@@ -1,5 +1,7 @@
-// Stand-in for the Google Play games services: the player signs in on this machine and saved games are files under Application.persistentDataPath.
+// Stand-in for the Google Play games services: the player signs in on this machine and saved games are files under Application.persistentDataPath;
+// after sign-in the saved game "save", when there is one, is opened and handed to the loader to restore.
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -16,6 +18,17 @@ public class GooglePlayServicesManager : Manager<GooglePlayServicesManager>
     {
         IsLoggedIn = true;
         Debug.Log("Play services: signed in as the local player");
+        StartCoroutine(OpenSavedGame("save"));
+    }
+
+    // The service answers on a later frame, after the loading that signed in has finished.
+    IEnumerator OpenSavedGame(string snapshotName)
+    {
+        yield return null;
+        if (File.Exists(SavedGamePath(snapshotName)))
+        {
+            StrawberryDataLoader.Instance.ReloadData(File.ReadAllText(SavedGamePath(snapshotName)));
+        }
     }
 
     static string SavedGamePath(string snapshotName)

@@ -1,5 +1,6 @@
 /*
- * Saving progress into the cloud copy (SaveData) and restoring it into another game (ReloadData).
+ * Saving progress into the cloud copy (SaveData) and restoring it into another game (ReloadData,
+ * when the saved game is opened after sign-in).
  */
 using System;
 using System.Collections.Generic;
@@ -66,12 +67,13 @@ public class SaveRestoreTests
         return Online();
     }
 
-    // A new game on another device: its own local state, then the copy restored.
+    // A new device: a fresh data folder holding only the saved game, started as the host starts
+    // the game; sign-in opens the saved game on the first frame.
     static void Restore(string copy)
     {
-        TestGame.StartFresh();
-        P.SetFruitQuantity(FruitType.Orange, 1);
-        L.ReloadData(copy);
+        TestGame.FreshWorld();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "savedgame_save"), copy);
+        TestGame.Start();
     }
 
     [Fact]
@@ -99,7 +101,7 @@ public class SaveRestoreTests
     }
 
     [Fact]
-    public void ReloadDataRestoresTheSavedProgressIntoAnotherGame()
+    public void TheSavedGameIsRestoredWhenAnotherDeviceStarts()
     {
         string copy = SaveGame(() => { });
         TextWriter console = Console.Out;
@@ -128,14 +130,14 @@ public class SaveRestoreTests
     }
 
     [Fact]
-    public void ReloadDataOfTheLocalVersionChangesNothing()
+    public void ARestartOnTheSavingDeviceRestoresNothing()
     {
-        string copy = SaveGame(() => { });
-        Restore(copy);
+        SaveGame(() => { });
         P.SetTotalCoins(5);
         D("orange_dress_1").Unequip();
 
-        L.ReloadData(copy);
+        EngineHost.Reset();
+        TestGame.Start();
 
         Assert.Equal(5, P.GetTotalCoins());
         Assert.False(D("orange_dress_1").equipped);
