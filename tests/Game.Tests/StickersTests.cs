@@ -228,13 +228,17 @@ public class StickersTests
     [Fact]
     public void StickerBookAttachesStickersAndPlacesPooledDecorations()
     {
-        Go(() =>
-        {
-            foreach (string k in new[] { "1", "2", "3", "2_a" }) EncryptedPlayerPrefs.SetInt("st_berries_berries_" + k, 1);
-            EncryptedPlayerPrefs.SetInt("dn_berries_bow", 2);
-            EncryptedPlayerPrefs.SetString("dp_berries_bow", "berries,0,0,1,1");
-            EncryptedPlayerPrefs.SetInt("dn_berries_flower", 1);
-        });
+        TestGame.FreshWorld();
+        foreach (string k in new[] { "berries_berries_1", "berries_berries_2", "berries_berries_3", "berries_berries_2_a", "friends_friends_1", "friends_friends_1_a" })
+            EncryptedPlayerPrefs.SetInt("st_" + k, 1);
+        EncryptedPlayerPrefs.SetInt("dn_berries_bow", 2);
+        EncryptedPlayerPrefs.SetString("dp_berries_bow", "berries,0,0,1,1");
+        EncryptedPlayerPrefs.SetInt("dn_berries_flower", 1);
+        EncryptedPlayerPrefs.SetInt("dn_friends_star", 2);
+        EncryptedPlayerPrefs.SetString("dp_friends_star", "friends,0,0,1,1");
+        TestGame.Start();
+        // Entered in the first frame, before the friends deck begins loading.
+        Assert.Single(Decks());
         UIManager.Instance.GoToPage("StickerBookPage");
         UIStickerBookPage book = (UIStickerBookPage)UIManager.Instance.ActivePage;
         EngineHost.RunFrames(8);
@@ -247,6 +251,8 @@ public class StickersTests
         Assert.False(book.IsAttachingSticker());
         Assert.False(st[1].questionMark.activeSelf || st[1].sticker.toBeAttached);
         Assert.Equal(Color.white, st[1].GetComponent<SpriteRenderer>().color);
+        Material attached = st[1].GetComponent<SpriteRenderer>().sharedMaterial;
+        Assert.True(null != attached && attached != M.stickerMissingMaterial);
         UIDeckSticker missing = root.pages[1].stickers[0];
         Assert.True(missing.questionMark.activeSelf);
         Assert.Equal(missing.missingColor, missing.GetComponent<SpriteRenderer>().color);
@@ -254,7 +260,7 @@ public class StickersTests
         Assert.Single(root.pages[0].GetComponentsInChildren<UIStickerDecoration>());
 
         UIStickerDecoration[] offered = book.scroller.GetComponentsInChildren<UIStickerDecoration>();
-        Assert.Equal(new[] { "bow", "flower" }, offered.Select(o => o.decoration.id));
+        Assert.Equal(new[] { "bow", "flower", "star" }, offered.Select(o => o.decoration.id));
         UIStickerDecoration flower = offered[1];
         UIButton button = flower.GetComponent<UIButton>();
         button.Press();
@@ -277,10 +283,25 @@ public class StickersTests
         button.Release();
         EngineHost.RunFrames(10);
         Assert.False(flower.gameObject.activeSelf);
-        Assert.Equal(2, book.scroller.GetComponentsInChildren<UIStickerDecoration>().Length);
+        Assert.Equal(3, book.scroller.GetComponentsInChildren<UIStickerDecoration>().Length);
 
         book.SendMessage("Signal_OnNextPageRelease", button);
         EngineHost.RunFrames(40);
+        Assert.Equal(1, root.CurrentPageIndex());
+
+        // Past the last berries page comes the first friends page, its waiting sticker attached
+        // and its placed decoration shown; turning back returns to the last berries page.
+        Deck friends = M.GetDeckById("friends");
+        book.SendMessage("Signal_OnNextPageRelease", button);
+        EngineHost.RunFrames(60);
+        Assert.Same(friends, book.GetCurrentDeck());
+        Assert.Equal(0, friends.GetPagesRoot().CurrentPageIndex());
+        Assert.False(root.gameObject.activeSelf);
+        Assert.False(friends.GetPagesRoot().pages[0].stickers[0].questionMark.activeSelf || friends.GetPagesRoot().pages[0].stickers[0].sticker.toBeAttached);
+        Assert.Single(friends.GetPagesRoot().pages[0].GetComponentsInChildren<UIStickerDecoration>());
+        book.SendMessage("Signal_OnPrevPageRelease", button);
+        EngineHost.RunFrames(40);
+        Assert.Same(root, book.GetCurrentDeck().GetPagesRoot());
         Assert.Equal(1, root.CurrentPageIndex());
     }
 

@@ -1,10 +1,12 @@
 /*
- * The sticker book page. On entering it loads every deck's decorations, then shows the first
- * deck's pages: stickers won since the last visit are attached one by one, decorations placed on
- * the page are shown, and the scroller offers the decorations owned but not yet placed. A
- * decoration is dragged with the finger from the scroller or the page; dropped near the scroller
- * it goes back, elsewhere it is placed on top of the page and the book is saved. Page turns play
- * pageAnimated first. Decoration objects come from a pool made from decorationPrototype.
+ * The sticker book page. On entering it loads every deck's decorations and, once every deck is
+ * done loading, shows the first deck's pages: stickers won since the last visit are attached one
+ * by one, decorations placed on the page are shown, and the scroller offers the decorations owned
+ * but not yet placed. A decoration is dragged with the finger from the scroller or the page;
+ * dropped near the scroller it goes back, elsewhere it is placed on top of the page and the book
+ * is saved. Page turns play pageAnimated first; past a deck's last page they go on to the first
+ * page of the next deck in the chain, and back before its first page to the previous deck's last.
+ * Decoration objects come from a pool made from decorationPrototype.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,12 +65,6 @@ public class UIStickerBookPage : UIPage
         List<Deck> decks = new List<Deck>();
         manager.GetAllDecks(decks);
 
-        decorations.Clear();
-        foreach (Deck deck in decks)
-        {
-            deck.GetAllDecorations(decorations);
-        }
-
         currentDeck = decks[0];
         decorationsLoaded = false;
         manager.OnEnterStickersBook(OnDecorationsLoaded);
@@ -101,14 +97,20 @@ public class UIStickerBookPage : UIPage
     {
         if (null == pagesRoot)
         {
-            // The pages are shown once the decorations and the deck's pages have loaded.
-            if (!decorationsLoaded || !currentDeck.isDone)
+            // The pages are shown once the decorations and every deck of the chain have loaded;
+            // the decorations of all the decks are collected then.
+            if (!decorationsLoaded)
                 return;
 
-            pagesRoot = currentDeck.GetPagesRoot();
-            pagesRoot.transform.parent = transform;
-            pagesRoot.InitializePages();
-            pagesRoot.GoToPage(0);
+            decorations.Clear();
+            for (Deck deck = currentDeck; null != deck; deck = deck.next)
+            {
+                if (!deck.isDone)
+                    return;
+                deck.GetAllDecorations(decorations);
+            }
+
+            ShowDeck(currentDeck, 0);
             ShowPage();
             FillScroller();
         }
@@ -142,9 +144,29 @@ public class UIStickerBookPage : UIPage
         {
             pageAnimated.gameObject.SetActive(false);
             ClearPage();
-            pagesRoot.GoToNextPage(turnDirection);
+            int edge = turnDirection > 0 ? pagesRoot.pages.Length - 1 : 0;
+            Deck other = turnDirection > 0 ? currentDeck.next : currentDeck.prev;
+            if (pagesRoot.CurrentPageIndex() == edge && null != other)
+                ShowDeck(other, turnDirection > 0 ? 0 : other.GetPagesRoot().pages.Length - 1);
+            else
+                pagesRoot.GoToNextPage(turnDirection);
             ShowPage();
         }
+    }
+
+    /// <summary>
+    /// Shows the deck's pages under the book, opened at the page, in place of the deck shown before.
+    /// </summary>
+    protected void ShowDeck(Deck deck, int pageIndex)
+    {
+        if (null != pagesRoot)
+            pagesRoot.gameObject.SetActive(false);
+
+        currentDeck = deck;
+        pagesRoot = deck.GetPagesRoot();
+        pagesRoot.transform.parent = transform;
+        pagesRoot.InitializePages();
+        pagesRoot.GoToPage(pageIndex);
     }
 
     void Signal_OnNextPageRelease(UIButton button)
