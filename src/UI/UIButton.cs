@@ -1,7 +1,6 @@
 /*
  * A UI button. Press() and Release(), for a touch that begins and ends on it, fire onPressedEvent
  * and onReleaseEvent with the button as argument, unless UIManager.disableInputs is set.
- * inputLayer orders overlapping buttons: the higher layer gets the input.
  */
 using UnityEngine;
 

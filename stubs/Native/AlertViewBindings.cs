@@ -1,4 +1,4 @@
-// Stand-in for the native alert dialog: the alert is logged and the button the host chose is pressed a frame later.
+// Stand-in for the native alert dialog: the alert is logged and the button a caller chose in buttonIndex (none by default) is pressed a frame later.
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the native Android plugin: window focus comes from a field the host or a test sets; the version name is this build's.
+// Stand-in for the native Android plugin: window focus is a field, true unless a caller sets it; the version name is this build's.
 public static class AndroidUtils
 {
     public static bool hasFocus = true;

@@ -1,4 +1,4 @@
-// Stand-in for the native device check: the host says whether the device counts as jailbroken (no by default).
+// Stand-in for the native device check: a field says whether the device counts as jailbroken: no, unless a caller sets it.
 public static class PluginsUtils
 {
     public static bool IsJailbroken = false;

@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         static string data;
 
-        // GAME_DATA_PATH, else a folder under the system temp dir; the host may set it.
+        // GAME_DATA_PATH, else a folder under the system temp dir; a caller may set it.
         public static string persistentDataPath
         {
             get
@@ -20,7 +20,7 @@ namespace UnityEngine
             set => data = value;
         }
 
-        // Reachable only when GAME_INTERNET=1; the host may set it.
+        // Reachable only when GAME_INTERNET=1; a caller may set it.
         public static NetworkReachability internetReachability { get; set; } =
             Environment.GetEnvironmentVariable("GAME_INTERNET") == "1" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 

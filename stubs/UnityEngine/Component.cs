@@ -1,4 +1,4 @@
-// Stand-in for the engine's Component: a part of a GameObject, sharing its name, tag and lookups.
+// Stand-in for the engine's Component: a part of a GameObject, sharing its name and lookups.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop: the host program or a test runs frames through this class.
+// Stand-in for the engine's player loop: a caller (the host program, a test) runs frames through this class.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ namespace UnityEngine
             }
         }
 
-        // Between tests: destroys every live object, drops queued input and loads, frames counted from 0.
+        // Clears the world: destroys every live object, drops queued input and loads, frames counted from 0.
         public static void Reset()
         {
             foreach (var g in all.Where(g => g.transform.parent == null).ToArray())

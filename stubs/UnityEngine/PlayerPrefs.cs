@@ -11,7 +11,7 @@ namespace UnityEngine
         static string file;
         static Dictionary<string, string> values;
 
-        // Each value is stored with its kind first: 'i' int, 'f' float, 's' string. Read lazily
+        // Each value is stored with its kind first: 'i' int, 's' string. Read lazily
         // from the file of the current data path; every change is written straight back.
         static Dictionary<string, string> Values
         {
@@ -45,17 +45,9 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            var v = Get(key, 'f');
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
-
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
 
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
 
         public static void SetString(string key, string value) => Set(key, 's', value);
 
