@@ -25,9 +25,10 @@ public class GooglePlayServicesManager : Manager<GooglePlayServicesManager>
     IEnumerator OpenSavedGame(string snapshotName)
     {
         yield return null;
-        if (File.Exists(SavedGamePath(snapshotName)))
+        string path = SavedGamePath(snapshotName);
+        if (File.Exists(path))
         {
-            StrawberryDataLoader.Instance.ReloadData(File.ReadAllText(SavedGamePath(snapshotName)));
+            StrawberryDataLoader.Instance.ReloadData(File.ReadAllText(path));
         }
     }
 
