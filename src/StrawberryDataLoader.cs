@@ -899,6 +899,7 @@ public class StrawberryDataLoader : Manager<StrawberryDataLoader>
         if (null != ForcedLang)
         {
             CurrentLanguage = ForcedLang;
+            localeHash = stringsHash[CurrentLanguage];
             return;
         }
     }
@@ -1351,6 +1352,7 @@ public class StrawberryDataLoader : Manager<StrawberryDataLoader>
             Debug.Log("### SaveData - strting to save...");
 
             syncDataStream.Seek(0, SeekOrigin.Begin);
+            syncDataStream.SetLength(0);
             syncData.Save();
             byte[] data = syncDataStream.ToArray();
             data = CLZF2.Compress(data);

@@ -381,7 +381,7 @@ public class StrawberryRecipesManager : Manager<StrawberryRecipesManager> {
     {
         StrawberryShopItemsManager shopManager = StrawberryShopItemsManager.Instance;
         if (ingr.Length > shopManager.GetUnlockedFruitsNumber())
-            return false;
+            return true;
         bool toRet = false;
         // The recipe is locked when any of its ingredient fruits is not yet unlocked in the shop.
         for (int i=0; i<ingr.Length; i++)

@@ -446,7 +446,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				{
 					this.rewardedCount++;
 				}
-				else if (mission.count >= mission.n)
+				else if (mission.count >= mission.total)
 				{
 					num1++;
 				}

@@ -109,7 +109,7 @@ public class UIRoot : Manager<UIRoot> {
             {
                 rewardToGive++;
             }
-            else if (mission.count >= mission.n)
+            else if (mission.count >= mission.total)
             {
                 numberOfCompletedMissions++;
             }
@@ -279,7 +279,7 @@ public class UIRoot : Manager<UIRoot> {
         uiManager.FrontPopup.transform.FindChild("PopupElements/CakeTexts/CakeText").GetComponent<UITextField>().text = StrawberryDataLoader.Instance.GetLocaleString("popup_no_sticker_pack");
         if (StrawberryOmniataManager.Instance != null)
         {
-            StrawberryOmniataManager.Instance.TrackUiPopup("not_enough_coins");
+            StrawberryOmniataManager.Instance.TrackUiPopup("no_packs");
         }
     }
 

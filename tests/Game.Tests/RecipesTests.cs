@@ -124,6 +124,7 @@ public class RecipesTests
 
         Assert.False(rm.RecipeIsLocked(Ing("cupcake_0")));
         Assert.True(rm.RecipeIsLocked(Ing("cupcake_1")));
+        Assert.True(rm.RecipeIsLocked(Ing("cake_0")));
         Unlock("orange");
         Assert.False(rm.RecipeIsLocked(Ing("cupcake_1")));
         Assert.False(rm.RecipeIsLocked(Ing("cake_0")));

@@ -98,6 +98,20 @@ public class SaveRestoreTests
         Assert.Equal(7, copy.GetInt("fruit_orange", 0));
         Assert.Equal(2, copy.GetInt("st_berries_berries_1", 0));
         Assert.Equal(0, copy.GetInt("v", -1));
+
+        // A shorter save after a longer one uploads its own bytes alone.
+        List<StickerDecoration> decos = new List<StickerDecoration>();
+        StrawberryStickersManager.Instance.GetDeckById("berries").GetAllDecorations(decos);
+        decos[0].placements.Add(new StickerDecoration.Placement { deckId = "berries", page = 1 });
+        Online();
+        decos[0].placements.Clear();
+        raw = CLZF2.Decompress(Convert.FromBase64String(Online()));
+        MemoryStream again = new MemoryStream();
+        copy.SetInputStream(new MemoryStream(raw));
+        copy.Load();
+        copy.SetOutputStream(again);
+        copy.Save();
+        Assert.Equal(again.ToArray(), raw);
     }
 
     [Fact]
