@@ -50,10 +50,10 @@ public class UIIngameMissionsPanel : MonoBehaviour
 	protected UIIngameMissionsPanel.PrizeDatas[] currentPrizes;
 
 	/// <summary>
-	/// Also an index into currentPrizes rather than a prize kind; -1 means no prize has started. It
-	/// picks which bar segment and OnPrize code apply.
+	/// Index into currentPrizes of the prize started last; -1 means no prize has started. It picks
+	/// which bar segment and OnPrize code apply.
 	/// </summary>
-	private int currentPrizeType = -1;
+	private int startedPrizeIndex = -1;
 
 	protected UIIngamePage ingamePage;
 
@@ -207,7 +207,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 		this.shouldBeActive = false;
 		if (this.animatedObjects != null)
 		{
-			for (int i = 0; i < (int)this.animatedObjects.Length; i++)
+			for (int i = 0; i < this.animatedObjects.Length; i++)
 			{
 				if (this.animatedObjects[i] != null && null != this.animatedObjects[i].obj)
 				{
@@ -229,7 +229,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 	/// </summary>
 	public bool WillPlayMissionsReward()
 	{
-		return (int)this.currentPrizes.Length > 0;
+		return this.currentPrizes.Length > 0;
 	}
 
 	public bool isAnimating()
@@ -248,21 +248,20 @@ public class UIIngameMissionsPanel : MonoBehaviour
 		if (this.currentPrizeAnimIndex < this.currentPrizes.Length)
 		{
 			Manager<UIRoot>.Get().GetComponent<StrawberryInterfaceSounds>().PlayReward();
-			UIIngameMissionsPanel uIIngameMissionsPanel = this;
-			uIIngameMissionsPanel.currentPrizeType = uIIngameMissionsPanel.currentPrizeType + 1;
+			this.startedPrizeIndex++;
 			// Keeps the index in range; it otherwise moves in step with currentPrizeAnimIndex.
-			if (this.currentPrizeType >= (int)this.currentPrizes.Length)
+			if (this.startedPrizeIndex >= this.currentPrizes.Length)
 			{
-				this.currentPrizeType = (int)this.currentPrizes.Length - 1;
+				this.startedPrizeIndex = this.currentPrizes.Length - 1;
 			}
 			// Counting and sprite launching both start from this moment.
 			this.addingObjectsTimer = TimeManager.Instance.MasterSource.TotalTime;
 			this.countTimer = this.addingObjectsTimer;
 			this.adding = true;
 			// Scale and rotation given to the flying sprites; a pack sets the scale to 0.5.
-			float single = 1f;
-			float single1 = 0f;
-			Sprite coinsSprite = this.CoinsSprite;
+			float scale = 1f;
+			float rotation = 0f;
+			Sprite prizeSprite = this.CoinsSprite;
 			// Marks the mission rewarded in both managers before the animation plays.
 			StrawberryFeats.Instance.OnMissionRewarded(this.currentPrizes[this.currentPrizeAnimIndex].mission.id);
 			StrawberryMissions.Instance.OnMissionRewarded(this.currentPrizes[this.currentPrizeAnimIndex].mission.index);
@@ -290,7 +289,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				// Sprites fly to the icon beside the counter text.
 				this.finalPosition = this.tfTotalPrize.transform.parent.FindChild((!this.isIngamePage ? "CounterIcon" : "ScoreIcon")).position;
 				this.counterAnim = this.tfTotalPrize.transform.parent.animation;
-				coinsSprite = Manager<UIDatas>.Get().GetFruitSprite(StrawberryShopItemsManager.Instance.GetSelectedCharacterFruit());
+				prizeSprite = Manager<UIDatas>.Get().GetFruitSprite(StrawberryShopItemsManager.Instance.GetSelectedCharacterFruit());
 				this.floatingObjectAnimTime = 1f;
 				if (!this.isIngamePage)
 				{
@@ -299,7 +298,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 					this.missionsPage.counterAnim.Play("stickerPackFruitsPanelEnter");
 					// On the missions page one shared counter shows every prize kind, so its icon
 					// is swapped to match.
-					this.tfTotalPrize.transform.parent.FindChild("CounterIcon").GetComponent<SpriteRenderer>().sprite = coinsSprite;
+					this.tfTotalPrize.transform.parent.FindChild("CounterIcon").GetComponent<SpriteRenderer>().sprite = prizeSprite;
 				}
 			}
 			else if (this.currentPrizes[this.currentPrizeAnimIndex].type == UIDailyBonusPopup.DailyPrizesTypes.Coins)
@@ -320,14 +319,14 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				this.startPosition = this.currentPrizes[this.currentPrizeAnimIndex].panel.prizeIcon.transform.position;
 				this.finalPosition = this.tfTotalPrize.transform.parent.FindChild((!this.isIngamePage ? "CounterIcon" : "CoinsIcon")).position;
 				this.counterAnim = this.tfTotalPrize.transform.parent.animation;
-				coinsSprite = this.CoinsSprite;
+				prizeSprite = this.CoinsSprite;
 				this.floatingObjectAnimTime = 1f;
 				if (!this.isIngamePage)
 				{
 					this.missionsPage.counterAnim.gameObject.SetActive(true);
 					this.missionsPage.counterAnim["stickerPackFruitsPanelEnter"].speed = 1.6f;
 					this.missionsPage.counterAnim.Play("stickerPackFruitsPanelEnter");
-					this.tfTotalPrize.transform.parent.FindChild("CounterIcon").GetComponent<SpriteRenderer>().sprite = coinsSprite;
+					this.tfTotalPrize.transform.parent.FindChild("CounterIcon").GetComponent<SpriteRenderer>().sprite = prizeSprite;
 				}
 			}
 			else
@@ -337,12 +336,11 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				this.packsAnchorAnim["stickerPackFruitsPanelEnter"].speed = 2f;
 				this.packsAnchorAnim.Play("stickerPackFruitsPanelEnter");
 				this.localCurrent = this.currentPrizes[this.currentPrizeAnimIndex].quantity;
-				UIIngameMissionsPanel uIIngameMissionsPanel1 = this;
 				int stickerPacksCount = StrawberryPersistentData.Instance.GetStickerPacksCount();
 				// In a run, when a sticker was taken last run, the shown pack total starts one
 				// above the stored count.
-				bool flag = (!this.isIngamePage ? false : StrawberryStickersManager.Instance.HasTakenStickerLastRun());
-				uIIngameMissionsPanel1.localTotal = stickerPacksCount + (flag ? 1 : 0);
+				bool tookStickerLastRun = (!this.isIngamePage ? false : StrawberryStickersManager.Instance.HasTakenStickerLastRun());
+				this.localTotal = stickerPacksCount + (tookStickerLastRun ? 1 : 0);
 				this.localDelta = 0;
 				// Always gives a single Medium pack; localCurrent, set to 1 by FillMissionData,
 				// only drives the count-up.
@@ -352,9 +350,9 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				this.startPosition = this.currentPrizes[this.currentPrizeAnimIndex].panel.prizeIcon.transform.position;
 				this.finalPosition = this.tfTotalPrize.transform.parent.FindChild((!this.isIngamePage ? "CounterIcon" : "PacksIcon")).position;
 				this.counterAnim = this.tfTotalPrize.transform.parent.animation;
-				coinsSprite = this.PacketSprite;
-				single = 0.5f;
-				single1 = 0f;
+				prizeSprite = this.PacketSprite;
+				scale = 0.5f;
+				rotation = 0f;
 				this.floatingObjectAnimTime = 2f;
 				if (!this.isIngamePage)
 				{
@@ -366,13 +364,13 @@ public class UIIngameMissionsPanel : MonoBehaviour
 			}
 			// Resets every pooled sprite to this prize's look and start point;
 			// UpdatePrizeAnimation activates them one by one.
-			for (int i = 0; i < (int)this.animatedObjects.Length; i++)
+			for (int i = 0; i < this.animatedObjects.Length; i++)
 			{
-				this.animatedObjects[i].rndr.sprite = coinsSprite;
+				this.animatedObjects[i].rndr.sprite = prizeSprite;
 				this.animatedObjects[i].rndr.sortingOrder = 35;
 				this.animatedObjects[i].obj.transform.position = this.startPosition;
-				this.animatedObjects[i].obj.transform.localScale = Vector3.one * single;
-				this.animatedObjects[i].obj.transform.localEulerAngles = Vector3.one * single1;
+				this.animatedObjects[i].obj.transform.localScale = Vector3.one * scale;
+				this.animatedObjects[i].obj.transform.localEulerAngles = Vector3.one * rotation;
 			}
 		}
 		else
@@ -399,7 +397,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 
 	/// <summary>
 	/// Hides the sprites, stops the timers and plays the exit clips on the front popup and this
-	/// panel. Resetting currentPrizeType to -1 stops the bar following a prize.
+	/// panel. Resetting startedPrizeIndex to -1 stops the bar following a prize.
 	/// </summary>
 	private void RewardAnimFinished()
 	{
@@ -409,7 +407,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 			this.packsAnchorAnim.Play("stickerPackFruitsPanelExit");
 		}
 		this.wasPack = false;
-		for (int i = 0; i < (int)this.animatedObjects.Length; i++)
+		for (int i = 0; i < this.animatedObjects.Length; i++)
 		{
 			this.animatedObjects[i].obj.SetActive(false);
 		}
@@ -417,7 +415,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 		this.addingObjectsTimer = -1f;
 		Manager<UIManager>.Get().FrontPopup.GetComponent<UIMissionsPopup>().PlayExitAnimation();
 		this.PlayExitAnim();
-		this.currentPrizeType = -1;
+		this.startedPrizeIndex = -1;
 	}
 
 	/// <summary>
@@ -427,19 +425,16 @@ public class UIIngameMissionsPanel : MonoBehaviour
 	/// </summary>
 	private void FillMissionData()
 	{
-		this.currentPrizeType = -1;
+		this.startedPrizeIndex = -1;
 		this.currentPrizeAnimIndex = 0;
 		this.missionsManager = StrawberryMissions.Instance;
-		StrawberryMissions.Mission[] missionArray = null;
-		this.missionsManager.GetActiveMissions(ref missionArray);
+		StrawberryMissions.Mission[] missions = null;
+		this.missionsManager.GetActiveMissions(ref missions);
 		this.rewardedCount = 0;
-		int num = 0;
-		int num1 = 0;
-		StrawberryMissions.Mission[] missionArray1 = missionArray;
-		int num2 = 0;
-		while (num2 < (int)missionArray1.Length)
+		int panelIndex = 0;
+		int prizesCount = 0;
+		foreach (StrawberryMissions.Mission mission in missions)
 		{
-			StrawberryMissions.Mission mission = missionArray1[num2];
 			if (mission.isValid)
 			{
 				if (mission.rewarded)
@@ -448,10 +443,9 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				}
 				else if (mission.count >= mission.total)
 				{
-					num1++;
+					prizesCount++;
 				}
 			}
-			num2++;
 		}
 		// Bar starts at a third per rewarded mission, 0, 0.33, 0.66, with three or more shown as
 		// full.
@@ -472,82 +466,80 @@ public class UIIngameMissionsPanel : MonoBehaviour
 			this.barValue = 0.66f;
 		}
 		this.barValueTo = this.barValue;
-		this.currentPrizes = new UIIngameMissionsPanel.PrizeDatas[num1];
-		int num3 = 0;
-		StrawberryMissions.Mission[] missionArray2 = missionArray;
-		for (int i = 0; i < (int)missionArray2.Length; i++)
+		this.currentPrizes = new UIIngameMissionsPanel.PrizeDatas[prizesCount];
+		int prizeIndex = 0;
+		foreach (StrawberryMissions.Mission mission in missions)
 		{
-			StrawberryMissions.Mission mission1 = missionArray2[i];
-			if (mission1.isValid)
+			if (mission.isValid)
 			{
-				// num counts valid missions, so rows fill in order with no gaps.
-				this.missionsPanels[num].gameObject.SetActive(true);
-				this.missionsPanels[num].tfPartial.gameObject.SetActive(false);
-				this.missionsPanels[num].Icon.sprite = Manager<UIDatas>.Get().GetMissionIcon(mission1.clazz);
-				this.missionsPanels[num].tfLeft.text = mission1.count.ToString();
+				// panelIndex counts valid missions, so rows fill in order with no gaps.
+				this.missionsPanels[panelIndex].gameObject.SetActive(true);
+				this.missionsPanels[panelIndex].tfPartial.gameObject.SetActive(false);
+				this.missionsPanels[panelIndex].Icon.sprite = Manager<UIDatas>.Get().GetMissionIcon(mission.clazz);
+				this.missionsPanels[panelIndex].tfLeft.text = mission.count.ToString();
 				// Rows show "count" and "/total", except single-run missions on the missions page,
 				// which hide both.
-				this.missionsPanels[num].tfTotal.text = (!this.missionsPage.gameObject.activeInHierarchy || !mission1.singleRun ? string.Concat("/", mission1.total.ToString()) : mission1.total.ToString());
-				this.missionsPanels[num].tfLeft.gameObject.SetActive(!this.missionsPage.gameObject.activeInHierarchy || !mission1.singleRun);
-				this.missionsPanels[num].tfTotal.gameObject.SetActive(!this.missionsPage.gameObject.activeInHierarchy || !mission1.singleRun);
-				this.missionsPanels[num].tfPartial.gameObject.SetActive(!this.isIngamePage && mission1.singleRun);
+				this.missionsPanels[panelIndex].tfTotal.text = (!this.missionsPage.gameObject.activeInHierarchy || !mission.singleRun ? string.Concat("/", mission.total.ToString()) : mission.total.ToString());
+				this.missionsPanels[panelIndex].tfLeft.gameObject.SetActive(!this.missionsPage.gameObject.activeInHierarchy || !mission.singleRun);
+				this.missionsPanels[panelIndex].tfTotal.gameObject.SetActive(!this.missionsPage.gameObject.activeInHierarchy || !mission.singleRun);
+				this.missionsPanels[panelIndex].tfPartial.gameObject.SetActive(!this.isIngamePage && mission.singleRun);
 				// Text key is "daily_mission_" plus the lowercased class name; single-run missions
 				// add a second localized line.
-				this.missionsPanels[num].tfDescription.text = string.Concat(StrawberryDataLoader.Instance.GetLocaleString(string.Concat("daily_mission_", mission1.clazz.ToString().ToLower())), (!mission1.singleRun ? string.Empty : string.Concat("\n", StrawberryDataLoader.Instance.GetLocaleString("daily_missions_single_run"))));
+				this.missionsPanels[panelIndex].tfDescription.text = string.Concat(StrawberryDataLoader.Instance.GetLocaleString(string.Concat("daily_mission_", mission.clazz.ToString().ToLower())), (!mission.singleRun ? string.Empty : string.Concat("\n", StrawberryDataLoader.Instance.GetLocaleString("daily_missions_single_run"))));
 				StrawberryMissions.MissionStates missionState = StrawberryMissions.MissionStates.InProgress;
 				// Shows the target n when the partial field was enabled above.
-				if (this.missionsPanels[num].tfPartial.gameObject.activeInHierarchy)
+				if (this.missionsPanels[panelIndex].tfPartial.gameObject.activeInHierarchy)
 				{
-					this.missionsPanels[num].tfPartial.text = mission1.n.ToString();
+					this.missionsPanels[panelIndex].tfPartial.text = mission.n.ToString();
 				}
-				if (mission1.count >= mission1.total)
+				if (mission.count >= mission.total)
 				{
-					if (mission1.rewarded)
+					if (mission.rewarded)
 					{
 						missionState = StrawberryMissions.MissionStates.Rewarded;
 					}
 					else
 					{
 						missionState = StrawberryMissions.MissionStates.Completed;
-						this.missionsPanels[num].prizeIcon.transform.localScale = Vector3.one;
-						this.missionsPanels[num].prizeIcon.transform.localEulerAngles = Vector3.zero;
-						this.missionsPanels[num].prizeIcon.transform.FindChild("rays").localScale = Vector3.one * 0.2f;
+						this.missionsPanels[panelIndex].prizeIcon.transform.localScale = Vector3.one;
+						this.missionsPanels[panelIndex].prizeIcon.transform.localEulerAngles = Vector3.zero;
+						this.missionsPanels[panelIndex].prizeIcon.transform.FindChild("rays").localScale = Vector3.one * 0.2f;
 						// rewardedCount rises with each queued prize, so prizes go in day order:
 						// fruit, then coins, then a pack. Example: one mission already rewarded
 						// and two newly completed gives coins, then a pack.
 						if (this.rewardedCount < 1)
 						{
-							this.missionsPanels[num].prizeIcon.sprite = this.currentFruitSprite;
-							this.currentPrizes[num3].type = UIDailyBonusPopup.DailyPrizesTypes.Fruits;
-							this.currentPrizes[num3].quantity = UIIngameMissionsPanel.fruitMissionPrize;
+							this.missionsPanels[panelIndex].prizeIcon.sprite = this.currentFruitSprite;
+							this.currentPrizes[prizeIndex].type = UIDailyBonusPopup.DailyPrizesTypes.Fruits;
+							this.currentPrizes[prizeIndex].quantity = UIIngameMissionsPanel.fruitMissionPrize;
 						}
 						else if (this.rewardedCount < 2)
 						{
-							this.missionsPanels[num].prizeIcon.sprite = this.CoinsSprite;
-							this.currentPrizes[num3].type = UIDailyBonusPopup.DailyPrizesTypes.Coins;
-							this.currentPrizes[num3].quantity = UIIngameMissionsPanel.coinsMissionPrize;
+							this.missionsPanels[panelIndex].prizeIcon.sprite = this.CoinsSprite;
+							this.currentPrizes[prizeIndex].type = UIDailyBonusPopup.DailyPrizesTypes.Coins;
+							this.currentPrizes[prizeIndex].quantity = UIIngameMissionsPanel.coinsMissionPrize;
 						}
 						else if (this.rewardedCount < 3)
 						{
-							this.missionsPanels[num].prizeIcon.transform.localEulerAngles = Vector3.forward * 30f;
-							this.missionsPanels[num].prizeIcon.transform.localScale = Vector3.one * 0.5f;
-							this.missionsPanels[num].prizeIcon.sprite = this.PacketSprite;
-							this.missionsPanels[num].prizeIcon.transform.FindChild("rays").localScale = Vector3.one * 0.4f;
-							this.currentPrizes[num3].type = UIDailyBonusPopup.DailyPrizesTypes.MediumStickerPack;
-							this.currentPrizes[num3].quantity = 1;
+							this.missionsPanels[panelIndex].prizeIcon.transform.localEulerAngles = Vector3.forward * 30f;
+							this.missionsPanels[panelIndex].prizeIcon.transform.localScale = Vector3.one * 0.5f;
+							this.missionsPanels[panelIndex].prizeIcon.sprite = this.PacketSprite;
+							this.missionsPanels[panelIndex].prizeIcon.transform.FindChild("rays").localScale = Vector3.one * 0.4f;
+							this.currentPrizes[prizeIndex].type = UIDailyBonusPopup.DailyPrizesTypes.MediumStickerPack;
+							this.currentPrizes[prizeIndex].quantity = 1;
 						}
-						this.currentPrizes[num3].panel = this.missionsPanels[num];
-						this.currentPrizes[num3].mission = mission1;
-						num3++;
+						this.currentPrizes[prizeIndex].panel = this.missionsPanels[panelIndex];
+						this.currentPrizes[prizeIndex].mission = mission;
+						prizeIndex++;
 						this.rewardedCount++;
 					}
 				}
-				this.missionsPanels[num].SetState(missionState);
-				num++;
+				this.missionsPanels[panelIndex].SetState(missionState);
+				panelIndex++;
 			}
 		}
 		// Hides rows that no valid mission used.
-		for (int j = num; j < (int)this.missionsPanels.Length; j++)
+		for (int j = panelIndex; j < this.missionsPanels.Length; j++)
 		{
 			this.missionsPanels[j].gameObject.SetActive(false);
 		}
@@ -559,11 +551,11 @@ public class UIIngameMissionsPanel : MonoBehaviour
 	/// </summary>
 	private void InitAnimatedObjects()
 	{
-		GameObject gameObject = this.ingamePage.tfScore.transform.parent.FindChild("ScoreIcon").gameObject;
-		for (int i = 0; i < (int)this.animatedObjects.Length; i++)
+		GameObject scoreIcon = this.ingamePage.tfScore.transform.parent.FindChild("ScoreIcon").gameObject;
+		for (int i = 0; i < this.animatedObjects.Length; i++)
 		{
 			this.animatedObjects[i] = new UIRewardPage.AnimatedObject();
-			this.animatedObjects[i].obj = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+			this.animatedObjects[i].obj = UnityEngine.Object.Instantiate(scoreIcon) as GameObject;
 			this.animatedObjects[i].rndr = this.animatedObjects[i].obj.GetComponent<SpriteRenderer>();
 			this.animatedObjects[i].obj.SetActive(false);
 			this.animatedObjects[i].obj.name = string.Concat("AnimObj_", i + 1);
@@ -577,9 +569,9 @@ public class UIIngameMissionsPanel : MonoBehaviour
 		// InverseLerp clamps the amount into 5..50, and the step is 2×Lerp(0.024, 0.008, t).
 		// Example: 50 fruit gives t = 1 and 0.016 s per unit, so 0.8 s in all; 100 coins clamp to
 		// the same 0.016 s, so 1.6 s; one pack gives 0.048 s.
-		this.countDt = 2f * Mathf.Lerp(0.024f, 0.008f, Mathf.InverseLerp(5f, 50f, (float)this.localCurrent));
+		this.countDt = 2f * Mathf.Lerp(0.024f, 0.008f, Mathf.InverseLerp(5f, 50f, this.localCurrent));
 		UIPopup frontPopup = Manager<UIManager>.Get().FrontPopup;
-		UIMissionsPopup uIMissionsPopup = (null == frontPopup ? null : frontPopup.GetComponent<UIMissionsPopup>());
+		UIMissionsPopup missionsPopup = (null == frontPopup ? null : frontPopup.GetComponent<UIMissionsPopup>());
 		if (this.adding)
 		{
 			// Takes every step whose time has passed since the last frame, so the count rate does
@@ -590,7 +582,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				this.localDelta++;
 				this.countTimer += this.countDt;
 			}
-			this.barFill = (float)this.localDelta / (float)this.localCurrent;
+			this.barFill = (float)this.localDelta / this.localCurrent;
 			// Count done: the next prize index is set, and a 1.25 s gap is timed before
 			// StartPrizeAnim runs again.
 			if (this.localDelta == this.localCurrent)
@@ -600,29 +592,28 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				this.textTimer = totalTime;
 				this.adding = false;
 				this.currentPrizes[this.currentPrizeAnimIndex].panel.SetState(StrawberryMissions.MissionStates.Rewarded);
-				UIIngameMissionsPanel uIIngameMissionsPanel = this;
-				uIIngameMissionsPanel.currentPrizeAnimIndex = uIIngameMissionsPanel.currentPrizeAnimIndex + 1;
+				this.currentPrizeAnimIndex++;
 				this.timerBetweenAnimations = totalTime;
 				this.barFill = 1f;
 				if (!this.isIngamePage)
 				{
 					this.missionsPage.counterAnim.Play("stickerPackFruitsPanelEnter");
 				}
-				// currentPrizeType still points at the prize just finished. OnPrize gets 1 for
+				// startedPrizeIndex still points at the prize just finished. OnPrize gets 1 for
 				// fruit, 2 for coins and 3 for anything else.
-				if (this.currentPrizes[this.currentPrizeType].type == UIDailyBonusPopup.DailyPrizesTypes.Fruits)
+				if (this.currentPrizes[this.startedPrizeIndex].type == UIDailyBonusPopup.DailyPrizesTypes.Fruits)
 				{
 					this.tfTotalPrize.text = this.localTotal.ToString();
-					uIMissionsPopup.OnPrize(1);
+					missionsPopup.OnPrize(1);
 				}
-				else if (this.currentPrizes[this.currentPrizeType].type != UIDailyBonusPopup.DailyPrizesTypes.Coins)
+				else if (this.currentPrizes[this.startedPrizeIndex].type != UIDailyBonusPopup.DailyPrizesTypes.Coins)
 				{
-					uIMissionsPopup.OnPrize(3);
+					missionsPopup.OnPrize(3);
 				}
 				else
 				{
 					this.tfTotalPrize.text = this.localTotal.ToString();
-					uIMissionsPopup.OnPrize(2);
+					missionsPopup.OnPrize(2);
 				}
 				this.missionCompletedFX.Play();
 				Manager<UIRoot>.Get().GetComponent<StrawberryInterfaceSounds>().StopReward();
@@ -650,48 +641,44 @@ public class UIIngameMissionsPanel : MonoBehaviour
 				}
 				this.tfTotalPrize.text = this.localTotal.ToString();
 				this.counterAnim.Play("counter_inc", PlayMode.StopAll);
-				AnimationState item = this.counterAnim["counter_inc"];
-				item.speed = 1.25f;
-				item.normalizedTime = 0f;
+				AnimationState counterIncState = this.counterAnim["counter_inc"];
+				counterIncState.speed = 1.25f;
+				counterIncState.normalizedTime = 0f;
 			}
 		}
-		float single = 1f;
-		float single1 = 1f;
-		float single2 = 1f;
+		float scaleFrom = 1f;
+		float scaleTo = 1f;
+		float arcHeight = 1f;
 		// Each prize fills one bar segment: fruit 0 to 0.33, coins 0.33 to 0.66, pack 0.66 to 1.
 		// Example: coins at barFill 0.5 give 0.495. Fruit and coins set the bar directly; a pack
 		// only sets the target and passes other values to UpdateAnimatedObject.
-		if (this.currentPrizeType >= 0)
+		if (this.startedPrizeIndex >= 0)
 		{
-			if (this.currentPrizes[this.currentPrizeType].type == UIDailyBonusPopup.DailyPrizesTypes.Fruits)
+			if (this.currentPrizes[this.startedPrizeIndex].type == UIDailyBonusPopup.DailyPrizesTypes.Fruits)
 			{
-				float single3 = 0.33f * this.barFill;
-				float single4 = single3;
-				this.barValueTo = single3;
-				this.barValue = single4;
+				this.barValueTo = 0.33f * this.barFill;
+				this.barValue = this.barValueTo;
 			}
-			else if (this.currentPrizes[this.currentPrizeType].type == UIDailyBonusPopup.DailyPrizesTypes.Coins)
+			else if (this.currentPrizes[this.startedPrizeIndex].type == UIDailyBonusPopup.DailyPrizesTypes.Coins)
 			{
-				float single5 = 0.33f + 0.33f * this.barFill;
-				float single6 = single5;
-				this.barValueTo = single5;
-				this.barValue = single6;
+				this.barValueTo = 0.33f + 0.33f * this.barFill;
+				this.barValue = this.barValueTo;
 			}
 			else
 			{
 				this.barValueTo = 0.66f + 0.34f * this.barFill;
-				single = 0.4f;
-				single1 = 1f;
-				single2 = 0.2f;
+				scaleFrom = 0.4f;
+				scaleTo = 1f;
+				arcHeight = 0.2f;
 			}
 		}
-		if (uIMissionsPopup != null)
+		if (missionsPopup != null)
 		{
 			// Moves 0.34 per second, so a pack's segment fills in about one second.
 			this.barValue = Mathf.MoveTowards(this.barValue, this.barValueTo, TimeManager.Instance.MasterSource.DeltaTime * 0.34f);
-			uIMissionsPopup.UpdateBar(this.barValue);
+			missionsPopup.UpdateBar(this.barValue);
 		}
-		UIRewardPage.UpdateAnimatedObject(this.animatedObjects, this.startPosition, this.finalPosition, single, single1, single2, this.floatingObjectAnimTime);
+		UIRewardPage.UpdateAnimatedObject(this.animatedObjects, this.startPosition, this.finalPosition, scaleFrom, scaleTo, arcHeight, this.floatingObjectAnimTime);
 		if (this.timerBetweenAnimations > 0f && totalTime - this.timerBetweenAnimations > 1.25f)
 		{
 			this.timerBetweenAnimations = -1f;
@@ -704,19 +691,16 @@ public class UIIngameMissionsPanel : MonoBehaviour
 			this.timerAfterReward = -1f;
 			this.RewardAnimFinished();
 		}
-		bool flag = false;
-		int num = 0;
-		int touchCount = Input.touchCount;
-		while (num < touchCount)
+		bool touchBegan = false;
+		for (int i = 0; i < Input.touchCount; i++)
 		{
-			Touch touch = Input.GetTouch(num);
+			Touch touch = Input.GetTouch(i);
 			if (touch.phase == TouchPhase.Began)
 			{
-				flag = true;
+				touchBegan = true;
 			}
-			num++;
 		}
-		if (flag && this.timerAfterReward > 0f)
+		if (touchBegan && this.timerAfterReward > 0f)
 		{
 			this.timerAfterReward = -1f;
 			this.RewardAnimFinished();
@@ -740,7 +724,7 @@ public class UIIngameMissionsPanel : MonoBehaviour
 
 	private void Update()
 	{
-		for (int i = 0; i < (int)this.missionsPanels.Length; i++)
+		for (int i = 0; i < this.missionsPanels.Length; i++)
 		{
 			this.missionsPanels[i].UpdateRays();
 		}
