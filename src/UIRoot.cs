@@ -161,13 +161,13 @@ public class UIRoot : Manager<UIRoot> {
                     {
                         missionsPanels[panelCounter].prizeIcon.sprite = Manager<UIDatas>.Get().GetFruitSprite(StrawberryShopItemsManager.Instance.GetSelectedUnlockFruit().fruitType);
                         prizeDatas[missionCounter].type = UIDailyBonusPopup.DailyPrizesTypes.Fruits;
-                        prizeDatas[missionCounter].quantity = 50;
+                        prizeDatas[missionCounter].quantity = UIIngameMissionsPanel.fruitMissionPrize;
                     }
                     else if (rewardToGive < 2) // Coins
                     {
                         missionsPanels[panelCounter].prizeIcon.sprite = GetComponentsInChildren<UIIngameMissionsPanel>(true)[0].CoinsSprite;
                         prizeDatas[missionCounter].type = UIDailyBonusPopup.DailyPrizesTypes.Coins;
-                        prizeDatas[missionCounter].quantity = 100;
+                        prizeDatas[missionCounter].quantity = UIIngameMissionsPanel.coinsMissionPrize;
                     }
                     else if (rewardToGive < 3) // Sticker pack
                     {
